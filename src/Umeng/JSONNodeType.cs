@@ -1,0 +1,18 @@
+using System;
+
+namespace Umeng
+{
+	/// <summary>
+	/// Starts at 1; None is the last entry and is 7.
+	/// </summary>
+	public enum JSONNodeType
+	{
+		Array = 1,
+		Object = 2,
+		String = 3,
+		Number = 4,
+		NullValue = 5,
+		Boolean = 6,
+		None = 7
+	}
+}
