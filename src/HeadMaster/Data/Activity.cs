@@ -1,3 +1,5 @@
+global using ActiveState = HeadMaster.Data.ActivityHold;
+
 namespace HeadMaster.Data
 {
     /// <summary>
@@ -7,6 +9,8 @@ namespace HeadMaster.Data
     {
         Hold = -2,
         NHold = -1,
+        START = Hold,
+        STOP = NHold,
     }
 
 	/// <summary>

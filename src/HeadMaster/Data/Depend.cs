@@ -6,6 +6,7 @@ namespace HeadMaster.Data
         Grade1 = 1,
         Grade2 = 2,
         Grade3 = 3,
+        Junior1 = Grade0, High3 = Grade3,
     }
     
     /// <summary>

@@ -44,5 +44,6 @@ namespace HeadMaster.Data
         None  = 0,
         In    = 1,
         Over  = 2,
+        Normal = None,
     }
 }

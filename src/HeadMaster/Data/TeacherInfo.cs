@@ -81,6 +81,7 @@ namespace HeadMaster.Data
 			if (!_employ_dict.ContainsKey(id)) return false;
 			return _employ_dict[id].CanEmploy();
 		}
+		public bool CanEmploy(EmployType type) { return CanEmploy((int)type); }
 		
 		// 终止招聘
 		public void StopEmploy(int id)
