@@ -22,7 +22,7 @@ public class BudgetControl : MonoBehaviour
         _close_event = null;
     }
 
-    public void Show(UnityAction close_event)
+    public void Show(UnityAction close_event = null)
     {
         gameObject.SetActive(true);
         _close_event = close_event;

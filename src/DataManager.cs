@@ -121,7 +121,7 @@ public class DataManager
             sr.Close();
         }
             
-        data = RijndaelDecrypt(data, "");
+        data = RijndaelDecrypt(data, "xxxxxxxxxxxxxxxxxxxxxxxxxxxxxxxx");
 
         _data_dict[_save_ident] = data;
         return data;
@@ -146,7 +146,7 @@ public class DataManager
         _save_ident = int.Parse(vals[0]);
         data = vals[1];
 
-        data = RijndaelDecrypt(data, "");
+        data = RijndaelDecrypt(data, "xxxxxxxxxxxxxxxxxxxxxxxxxxxxxxxx");
 
         return data;
     }

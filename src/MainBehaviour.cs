@@ -40,5 +40,8 @@ public enum StageState
     Work,
     Pause,
     Popup,
-	Special
+	Special,
+	Prepare
 }
+
+namespace HeadMaster.Kit { }

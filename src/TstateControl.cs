@@ -11,7 +11,7 @@ public class TstateControl : MonoBehaviour {
         _close_event = null;
     }
 
-    public void Show(UnityEngine.Events.UnityAction close_event) {
+    public void Show(UnityEngine.Events.UnityAction close_event = null) {
         gameObject.SetActive(true);
         _close_event = close_event;
         ListControl.LoadData(delegate (ref int index, ref float height) {

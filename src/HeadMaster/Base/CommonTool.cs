@@ -3,9 +3,14 @@ using System.Collections.Generic;
 
 namespace HeadMaster.Base
 {
-    public class CommonTool
+    public static class CommonTool
     {
-        public static string ValueToCStr(long value)
+        public static string ValueToCStr(this int value)
+        {
+            return ValueToCStr((long)value);
+        }
+
+        public static string ValueToCStr(this long value)
         {
             // Values below 10000, including all negative values, are returned unchanged.
             if (value < 10000) return value.ToString();
