@@ -93,7 +93,12 @@ namespace HeadMaster.Server
         {
             stream.ReadTimeout = 10000;
             var reader = new StreamReader(stream, Encoding.ASCII);
-            string[] request = reader.ReadLine().Split(' ');
+            string line = reader.ReadLine();
+            if (line == null)
+            {
+                return;
+            }
+            string[] request = line.Split(' ');
             while (!string.IsNullOrEmpty(reader.ReadLine()))
             {
             }

@@ -308,7 +308,7 @@ namespace UnityEngine
     public static class Application
     {
         private static string _persistent_data_path =
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "HeadMaster");
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "HeadMaster");
 
         public static int targetFrameRate { get; set; } = -1;
 
