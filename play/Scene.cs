@@ -58,6 +58,12 @@ namespace Play
             manager.HdetailPanel = Share(manager.HdetailPanel, handle.HdetailControl.gameObject);
             manager.BudgetPanel = Share(manager.BudgetPanel, handle.BudgetControl.gameObject);
             manager.SponsorPanel = Share(manager.SponsorPanel, handle.SponsorControl.gameObject);
+            // 音乐、音效的开关按钮在设置界面里
+            SoundControl sound = SoundControl.Instance;
+            foreach (GameObject button in new[] { sound.EffctOpenBtn, sound.EffctCloseBtn, sound.MusicOpenBtn, sound.MusicCloseBtn })
+            {
+                button.transform.SetParent(handle.SetupControl.transform);
+            }
             Dictionary<Type, Component> shared = new Dictionary<Type, Component>
             {
                 { typeof(HstateControl), handle.HstateControl },
@@ -65,6 +71,8 @@ namespace Play
                 { typeof(BudgetControl), handle.BudgetControl },
                 { typeof(PromptControl), manager.PromptPanel.GetComponent<PromptControl>() },
             };
+            // 提示框的按钮在场景里是隐藏的，SetButton 才显示用到的那几个
+            ((PromptControl)shared[typeof(PromptControl)]).Hide();
             List<MonoBehaviour> all = new List<MonoBehaviour>();
             foreach (GameObject root in Host.Roots)
             {

@@ -632,7 +632,7 @@ public class HdetailControl : MonoBehaviour
         }
 
         SchoolInfo school_info = StageManager.Instance.SchoolInfo;
-        long cost = conf.build_cost;
+        long cost = conf.upgrade_cost;
         if (!school_info.DecreaseMoney(cost * count))
         {
             ShowPrompt("升级费用不足！");

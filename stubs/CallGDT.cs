@@ -1,15 +1,23 @@
 // Stand-in for the game's bridge to the Tencent GDT (广点通) Android ad SDK, which is not part of
 // this tree. Loading makes an ad ready at once, showing an ad completes at once and calls back with
-// its type, and the banner only keeps a flag. No ad is fetched or shown.
+// its type, and the banner is an empty object that is shown and hidden (so the screen tells whether
+// it is up). No ad is fetched or shown.
 using UnityEngine;
 
 public class CallGDT : MonoBehaviour
 {
     private GDTCallback _callback = null;
 
-    private bool _banner = false;
+    // 横幅广告
+    public GameObject Banner;
+
     private bool _have_cp = false;
     private bool _have_jl = false;
+
+    private void Awake()
+    {
+        Banner.SetActive(false);
+    }
 
     public void SetCallback(GDTCallback cb)
     {
@@ -18,12 +26,12 @@ public class CallGDT : MonoBehaviour
 
     public void ShowBanner()
     {
-        _banner = true;
+        Banner.SetActive(true);
     }
 
     public void HideBanner()
     {
-        _banner = false;
+        Banner.SetActive(false);
     }
 
     // 插屏

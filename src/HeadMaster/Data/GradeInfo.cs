@@ -186,7 +186,7 @@ namespace HeadMaster.Data
 
 		public void UseStudyPoint(int level, float value)
 		{
-			_study_dict[level] = Math.Max(0, GetTotalStudy(level) - value);
+			_study_dict[level] = GetTotalStudy(level) - value;
 		}
 
 		/// <summary>

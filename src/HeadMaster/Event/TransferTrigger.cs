@@ -44,19 +44,21 @@ namespace HeadMaster.Event
                 if (out_flag && count > info.TotalCount)
                     count = info.TotalCount;
 
-                // 层次抽取，转出不放回
+                // 层次抽取，转出不放回；转出的处理只移走没有特长的学生，所以只从他们里抽
                 Dictionary<int, int> pool = new Dictionary<int, int>();
                 Dictionary<int, int> info_dict = new Dictionary<int, int>();
                 int total = 0, n, r, pick;
                 foreach (int level in conf.StudentLevels.Keys)
                 {
-                    n = info.GetLevelCount(level);
+                    n = out_flag ? info.GetLevelSkill(level, StudentSkill.None) : info.GetLevelCount(level);
                     if (n > 0)
                     {
                         pool[level] = n;
                         total += n;
                     }
                 }
+                if (total == 0)
+                    continue;
                 while ((--count) >= 0 && total > 0)
                 {
                     r = conf.Random(0, total);

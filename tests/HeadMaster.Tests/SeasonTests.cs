@@ -1,0 +1,428 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using HeadMaster.Conf;
+using HeadMaster.Data;
+using Xunit;
+
+namespace HeadMaster.Tests
+{
+    /// <summary>
+    /// The seasons of a school year (enrolment, hiring, terms, retirement, ageing buildings,
+    /// incidents, transfers), played through the start program's scene.
+    /// </summary>
+    public class SeasonTests
+    {
+        readonly Game _game = new Game();
+
+        SchoolInfo School { get { return StageManager.Instance.SchoolInfo; } }
+
+        string Title()
+        {
+            Match m = Regex.Match(_game.Look(), "PopupPanel/TitleText \"(.*)\"");
+            return m.Success ? m.Groups[1].Value : null;
+        }
+
+        string Content()
+        {
+            return Regex.Match(_game.Look(), "PopupPanel/ContentText \"(.*)\"").Groups[1].Value;
+        }
+
+        bool Has(string path)
+        {
+            return _game.Look().Contains(path);
+        }
+
+        void Date(int year, int month, int day)
+        {
+            StageManager.Instance.TimeManager.Init(year, month, day);
+        }
+
+        // Days pass until a popup whose title matches shows; other popups are answered on the way
+        // (bills paid, everything else declined or acknowledged).
+        bool Until(string title, int days = 40)
+        {
+            for (int i = 0; i < days; i++)
+            {
+                string t = Title();
+                if (t == null)
+                {
+                    // 弹窗时时间停住，所以一次可以等几天
+                    _game.Run("wait 5");
+                }
+                else if (Regex.IsMatch(t, title))
+                {
+                    return true;
+                }
+                else
+                {
+                    string look = _game.Look();
+                    string b = t == "月度开支" || !look.Contains("LeftButton [button") && !look.Contains("MiddleButton [button") ? "Right"
+                        : t == "开支提醒" || !look.Contains("LeftButton [button") ? "Middle" : "Left";
+                    _game.Run("click PopupPanel/" + b + "Button");
+                    // 考试等弹窗打开的界面：看过就关
+                    Match panel = Regex.Match(_game.Look(), "\\{(Score|Budget|Sheet|Admit|Tstate|Sponsor)Control\\}");
+                    if (panel.Success)
+                    {
+                        _game.Run("call " + panel.Groups[1].Value + "Control.OnCloseClick");
+                    }
+                }
+            }
+            return false;
+        }
+
+        // A new school with its enrolment screen open.
+        void Open()
+        {
+            _game.NewSchool("实验中学");
+            Assert.True(Until("招生开始"));
+            _game.Run("click PopupPanel/MiddleButton");
+            Assert.True(Has("EnrollPanel {EnrollControl}"));
+        }
+
+        // A new school whose enrolment is planned, then the given date.
+        void Skip(int year, int month, int day)
+        {
+            Open();
+            _game.Run("call EnrollControl.OnConfirmClick");
+            Date(year, month, day);
+        }
+
+        // A school through its first enrolment: the default plan at the given fee, every batch taken.
+        void Enrol(int charge = 0)
+        {
+            Open();
+            _game.Run("pick ChargeDrop " + charge);
+            _game.Run("call EnrollControl.OnValueChanged 0");
+            _game.Run("call EnrollControl.OnConfirmClick");
+            while (School.EnrollInfo.EnrollCount < School.EnrollInfo.PlanCount && Until("新生报名", 10))
+            {
+                _game.Run("click PopupPanel/RightButton");
+            }
+            Date(1, 8, 19);
+            Assert.True(Until("招生结束"));
+            _game.Run("click PopupPanel/MiddleButton");
+        }
+
+        // The course plan of each grade offered: the free lessons go to one row (2: mathematics).
+        void PlanCourses(int row = 2)
+        {
+            while (Has("CoursePanel {CourseControl}"))
+            {
+                while (Regex.IsMatch(_game.Look(), "OverplusText \"[1-9]"))
+                {
+                    _game.Run("click ListControl/CourseItem(Clone)#" + row + "/Child2");
+                }
+                _game.Run("call CourseControl.OnConfirmClick");
+            }
+        }
+
+        // 层次之和，层次越高（号越小）分越高
+        int Rank(int grade)
+        {
+            return ConfManager.Instance.StudentLevels.Keys.Sum(l => School.StudentInfo.GradeLevelCount(grade, l) * (10 - l));
+        }
+
+        [Fact]
+        public void EnrolmentPlansTakesOrDeclinesBatchesAndOpensTheNewClass()
+        {
+            Open();
+            // 帮助：各层次学生按所选学费应交的学费与择校费
+            _game.Run("pick ChargeDrop 2");
+            _game.Run("call EnrollControl.OnHelpClick");
+            int charge = ConfManager.Instance.EnrollCharges[1][2].charge;
+            StudentLevel mid = ConfManager.Instance.StudentLevels[3];
+            string row = _game.Look();
+            Assert.Contains("Child0 \"" + mid.name + "\"", row);
+            Assert.Contains("Child1 \"" + (charge * ConfManager.Instance.SchoolLevels[1].charge_ratios[3] / 100) + "\"", row);
+            _game.Run("call EhelpControl.OnCloseClick");
+            _game.Run("call EnrollControl.OnStateClick");
+            Assert.Contains("HstateItem(Clone)/Child3", _game.Look());
+            _game.Run("call HstateControl.OnCloseClick");
+
+            _game.Run("pick CostDrop 1");
+            _game.Run("call EnrollControl.OnValueChanged 0");
+            _game.Run("type PlanInput 9999");
+            _game.Run("call EnrollControl.OnConfirmClick");
+            Assert.Contains("PromptText \"计划招收人数不能超出限制哦！\"", _game.Look());
+            long money = School.Money;
+            _game.Run("type PlanInput 40");
+            _game.Run("call EnrollControl.OnConfirmClick");
+            Assert.False(Has("EnrollPanel {EnrollControl}"));
+            Assert.Equal(money - ConfManager.Instance.EnrollSpends[1][1].spend, School.Money);
+            Assert.Equal(40, School.EnrollInfo.PlanCount);
+            Assert.NotNull(School.StudentInfo.GetGradeInfo(0));
+
+            Assert.True(Until("新生报名"));
+            Assert.Matches("又有\\d+名学生前来报名", Content());
+            _game.Run("click PopupPanel/LeftButton");
+            Assert.Equal(0, School.StudentInfo.GradeCount(0));
+            Assert.True(Until("新生报名"));
+            int count = int.Parse(Regex.Match(Content(), "又有(\\d+)名").Groups[1].Value);
+            money = School.Money;
+            _game.Run("click PopupPanel/RightButton");
+            Assert.Equal(count, School.StudentInfo.GradeCount(0));
+            Assert.Equal(count, School.EnrollInfo.EnrollCount);
+            Assert.Equal(money + School.EnrollInfo.EnrollFee, School.Money);
+
+            Date(1, 8, 19);
+            Assert.True(Until("招生结束"));
+            Assert.Contains("共录取新生" + count + "名", Content());
+            _game.Run("click PopupPanel/MiddleButton");
+            Assert.False(School.EnrollInfo.EnrollFlag);
+            Assert.NotNull(School.StudentInfo.GetGradeInfo(0));
+        }
+
+        [Fact]
+        public void HiringCampaignOffersCandidatesHiresAndEnds()
+        {
+            Skip(1, 10, 1);
+            // 名望够了，学校升为县重点，可以用猎头招聘
+            School.IncreaseRepute(1000);
+            School.CalcPrestige();
+            Assert.Equal(2, School.Level);
+            if (Until("学校升级", 1))
+            {
+                _game.Run("click PopupPanel/MiddleButton");
+            }
+            _game.Run("call HandleControl.OnEmployClick");
+            // 国际招聘要求更高的学校等级
+            _game.Run("click EmployItem(Clone)#4/Child2");
+            Assert.Contains(ConfManager.Instance.PromptInfos["LevelLimit"].title, _game.Look());
+            _game.Run("call PromptControl.Hide");
+            long money = School.Money;
+            _game.Run("click EmployItem(Clone)#3/Child2");
+            _game.Run("click PromptPanel/RightButton");
+            Assert.True(School.TeacherInfo.IsEmploy((int)EmployType.Head));
+            Assert.Equal(money - ConfManager.Instance.EmployItems[3].cost, School.Money);
+            _game.Run("call EmployControl.OnCloseClick");
+
+            Assert.True(Until("猎头招聘"));
+            Assert.Contains("开始", Content());
+            _game.Run("click PopupPanel/MiddleButton");
+            Assert.True(Until("猎头招聘"));
+            Assert.Contains("猎头推荐了", Content());
+            _game.Run("click PopupPanel/LeftButton");
+            Assert.True(Until("猎头招聘"));
+            _game.Run("click PopupPanel/MiddleButton");
+            Assert.True(Has("TstateControl {TstateControl}"));
+            _game.Run("call TstateControl.OnCloseClick");
+            // 签约费和中介费不够：提示，弹窗留着
+            int teachers = School.TeacherInfo.TotalCount;
+            money = School.Money;
+            School.DecreaseMoney(money);
+            _game.Run("click PopupPanel/RightButton");
+            Assert.Contains(ConfManager.Instance.PromptKeys["MoneyLess"], _game.Look());
+            Assert.Equal(teachers, School.TeacherInfo.TotalCount);
+            School.IncreaseMoney(money);
+            _game.Run("click PopupPanel/RightButton");
+            Assert.Equal(teachers + 1, School.TeacherInfo.TotalCount);
+            Assert.True(School.Money < money);
+            Assert.False(School.TeacherInfo.CanEmploy(EmployType.Head));
+            Assert.True(Until("猎头招聘", 30));
+            Assert.Contains("结束", Content());
+            _game.Run("click PopupPanel/MiddleButton");
+            Assert.False(School.TeacherInfo.IsEmploy((int)EmployType.Head));
+        }
+
+        [Fact]
+        public void TermsChargeFeesPlanCoursesMoveGradesUpAndPromoteStudents()
+        {
+            Enrol();
+            int count = School.StudentInfo.GradeCount(0);
+            Date(1, 8, 31);
+            Assert.True(Until("新学年开学"));
+            Assert.Contains("新生" + count + "名", Content());
+            long money = School.Money;
+            _game.Run("click PopupPanel/MiddleButton");
+            Assert.Contains("TitleText \"" + ConfManager.Instance.StudentGrades[1].name + "课程安排\"", _game.Look());
+            _game.Run("call CourseControl.OnConfirmClick");
+            Assert.Contains("还有剩余课程没有分配！", _game.Look());
+            PlanCourses();
+            Assert.True(money < School.Money);
+            Assert.True(School.Teach);
+            Assert.Null(School.StudentInfo.GetGradeInfo(0));
+            Assert.Equal(count, School.StudentInfo.GradeCount(1));
+            Assert.True(School.CourseInfo.GetCourse(1, 2) > ConfManager.Instance.TeachSubjects[2].less_count);
+
+            // 学习点攒够了，学生升入上一层次
+            Assert.True(Until("成绩进步", 100));
+            int rank = Rank(1);
+            _game.Run("click PopupPanel/MiddleButton");
+            Assert.True(Rank(1) > rank);
+
+            Date(2, 1, 19);
+            Assert.True(Until("寒假"));
+            _game.Run("click PopupPanel/MiddleButton");
+            Assert.False(School.Teach);
+            Date(2, 2, 19);
+            Assert.True(Until("新学期开学"));
+            _game.Run("click PopupPanel/MiddleButton");
+            PlanCourses();
+            Assert.True(School.Teach);
+            Date(2, 6, 4);
+            Assert.True(Until("暑假"));
+            _game.Run("click PopupPanel/MiddleButton");
+            Assert.False(School.Teach);
+        }
+
+        [Fact]
+        public void TooManyPeLessonsLetStudentsFall()
+        {
+            Enrol();
+            Date(1, 8, 31);
+            Assert.True(Until("新学年开学"));
+            _game.Run("click PopupPanel/MiddleButton");
+            Assert.Contains("CourseItem(Clone)#10/Child0 \"体育\"", _game.Look());
+            PlanCourses(10);
+            Assert.True(Until("成绩下滑", 100));
+            Assert.DoesNotContain("成绩进步", _game.Look());
+            int rank = Rank(1);
+            _game.Run("click PopupPanel/MiddleButton");
+            Assert.True(Rank(1) < rank);
+        }
+
+        [Fact]
+        public void RetiringTeachersLeaveAndTheirSuccessorsAreOffered()
+        {
+            Skip(60, 8, 30);
+            int teachers = School.TeacherInfo.TotalCount;
+            Assert.True(Until("教师退休"));
+            Assert.Contains(teachers + "名", Content());
+            _game.Run("click PopupPanel/MiddleButton");
+            Assert.Equal(0, School.TeacherInfo.TotalCount);
+            Assert.True(Until("招聘推荐"));
+            _game.Run("click PopupPanel/RightButton");
+            int hired = School.TeacherInfo.TotalCount;
+            Assert.True(hired > 0);
+            Assert.True(Until("招聘推荐"));
+            _game.Run("click PopupPanel/LeftButton");
+            Assert.Equal(hired, School.TeacherInfo.TotalCount);
+        }
+
+        [Fact]
+        public void AgeingBuildingsWarnAndAreRenewedFromTheDetail()
+        {
+            Skip(20, 10, 8);
+            Assert.True(Until("设施老化"));
+            int aging = School.HardwareInfo.GetAgingCount();
+            Assert.True(aging > 0);
+            Assert.Contains(aging.ToString(), Content());
+            _game.Run("click PopupPanel/RightButton");
+            Assert.True(Has("HdetailControl {HdetailControl}"));
+            long money = School.Money;
+            _game.Run("call HdetailControl.OnAllRenewClick");
+            _game.Run("click PromptPanel/RightButton");
+            Assert.False(School.HardwareInfo.HaveAging());
+            Assert.True(School.Money < money);
+            _game.Run("call HdetailControl.OnCloseClick");
+            Assert.Null(Title());
+        }
+
+        [Fact]
+        public void IncidentsAskForMoneyAndReportTheirResult()
+        {
+            Enrol();
+            string[] names = ConfManager.Instance.ThingItems.Values.Select(t => Regex.Escape(t.name)).ToArray();
+            string any = "^(" + string.Join("|", names) + ")$";
+            Date(1, 9, 1);
+            // 上一件事的结果与新的事件同名：结果只有确定按钮
+            while (Until(any, 120) && !Has("PopupPanel/RightButton [button"))
+            {
+                _game.Run("click PopupPanel/MiddleButton");
+            }
+            string title = Title();
+            // 钱不够时处理不了，弹窗留着
+            long money = School.Money;
+            School.DecreaseMoney(money);
+            _game.Run("click PopupPanel/RightButton");
+            ThingItem conf = ConfManager.Instance.ThingItems.Values.First(t => t.name == title);
+            if (conf.use_money > 0)
+            {
+                Assert.Contains(ConfManager.Instance.PromptKeys["MoneyLess"], _game.Look());
+                School.IncreaseMoney(money);
+                if (conf.handle_middle != string.Empty)
+                {
+                    _game.Run("click PopupPanel/MiddleButton");
+                    Assert.Matches("\\{(Budget|Tstate)Control\\}", _game.Look());
+                    _game.Run("call " + (Has("{BudgetControl}") ? "Budget" : "Tstate") + "Control.OnCloseClick");
+                }
+                _game.Run("click PopupPanel/RightButton");
+                Assert.Equal(money - conf.use_money, School.Money);
+            }
+            else
+            {
+                Assert.Equal(-conf.use_money, School.Money);
+            }
+            // 结果：同名、只有确定按钮（有的处理没有结果，等下一件事的也行）
+            while (Until(any, 90) && Has("PopupPanel/RightButton [button"))
+            {
+                _game.Run("click PopupPanel/LeftButton");
+            }
+            Assert.DoesNotContain("LeftButton [button", _game.Look());
+            _game.Run("click PopupPanel/MiddleButton");
+            Assert.Null(Title());
+        }
+
+        [Fact]
+        public void TransfersBringInLetGoOrRefundWithALoan()
+        {
+            // 学费高于最低档、没有声望：因学费、声望而来的转学是转出
+            Enrol(2);
+            School.IncreaseRepute(-School.Repute);
+            bool seen_in = false, seen_out = false;
+            for (int i = 0; i < 60 && !(seen_in && seen_out); i++)
+            {
+                Date(1, 8, 24);
+                if (!Until("转学申请|学生转出", 1))
+                {
+                    continue;
+                }
+                int before = School.StudentInfo.GradeCount(0);
+                int count = int.Parse(Regex.Match(Content(), "有(\\d+)名").Groups[1].Value);
+                if (Title() == "转学申请")
+                {
+                    long money = School.Money;
+                    _game.Run("click PopupPanel/RightButton");
+                    Assert.Equal(before + count, School.StudentInfo.GradeCount(0));
+                    Assert.True(School.Money >= money);
+                    seen_in = true;
+                }
+                else
+                {
+                    _game.Run("click PopupPanel/MiddleButton");
+                    Assert.Equal(before - count, School.StudentInfo.GradeCount(0));
+                    seen_out = true;
+                }
+            }
+            Assert.True(seen_in && seen_out);
+
+            Date(1, 8, 31);
+            Assert.True(Until("新学年开学"));
+            _game.Run("click PopupPanel/MiddleButton");
+            PlanCourses();
+            // 下学期：退费时钱不够，先贷款
+            for (int i = 0; i < 60; i++)
+            {
+                School.DecreaseMoney(School.Money);
+                Date(2, 2, 14);
+                if (!Until("学生转出", 1))
+                {
+                    continue;
+                }
+                int before = School.StudentInfo.GradeCount(1);
+                int count = int.Parse(Regex.Match(Content(), "有(\\d+)名").Groups[1].Value);
+                _game.Run("click PopupPanel/RightButton");
+                Assert.Contains(ConfManager.Instance.PromptKeys["MoneyLess"], _game.Look());
+                _game.Run("click PopupPanel/MiddleButton");
+                _game.Run("call LoanControl.OnConfirmClick");
+                Assert.True(School.RestLoan > 0);
+                long money = School.Money;
+                _game.Run("click PopupPanel/RightButton");
+                Assert.True(School.Money < money);
+                Assert.Equal(before - count, School.StudentInfo.GradeCount(1));
+                return;
+            }
+            Assert.Fail("no transfer out");
+        }
+    }
+}
