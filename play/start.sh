@@ -17,5 +17,5 @@ trap 'kill $server 2>/dev/null' EXIT
 # wait (at most 10 s) until the server says it listens
 for i in $(seq 50); do grep -q listening "$log" 2>/dev/null && break; sleep 0.2; done
 echo "game server on 127.0.0.1:$port (log: $log)"
-export http_proxy=http://127.0.0.1:$port HTTP_PROXY=http://127.0.0.1:$port
+export http_proxy=http://127.0.0.1:$port HTTP_PROXY=http://127.0.0.1:$port https_proxy=http://127.0.0.1:$port HTTPS_PROXY=http://127.0.0.1:$port
 dotnet play/bin/Debug/net10.0/Play.dll

@@ -207,6 +207,8 @@ namespace UnityEngine
             }
             GameObject o = new GameObject(Path.GetFileName(path));
             Host.RemoveRoot(o);
+            // a row of the list it goes into: blank, one unit high
+            o.GetComponent<RectTransform>().sizeDelta = new Vector2(0, 1);
             return o;
         }
 

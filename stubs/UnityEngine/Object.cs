@@ -28,7 +28,9 @@ namespace UnityEngine
             GameObject o = original as GameObject;
             if (o != null)
             {
-                return new GameObject(o.name + "(Clone)") as T;
+                GameObject clone = new GameObject(o.name + "(Clone)");
+                clone.GetComponent<RectTransform>().sizeDelta = o.GetComponent<RectTransform>().sizeDelta;
+                return clone as T;
             }
             return original;
         }
