@@ -17,54 +17,22 @@ namespace HeadMaster.Tests
         {
             Game g = new Game();
             g.NewSchool("实验中学");
-            Await(g, 0, 0, 0, "招生开始");
-            g.Run("click PopupPanel/MiddleButton");
+            g.Enrolment();
             string r = g.Run("call EnrollControl.OnConfirmClick");
             Assert.Contains("- GameControl/StagePanel/EnrollPanel {EnrollControl}", r);
             GameControl.Instance.SetSpeed(10);
             return g;
         }
 
-        // Sets the date (the day before a season) and lets days pass until the popup titled
-        // title shows; other popups are closed. Returns the popup's content.
+        // Sets the date (the day before a season) unless y is 0 and lets days pass until the popup titled
+        // title shows; other popups are answered. Returns the popup's content.
         static string Await(Game g, int y, int m, int d, string title)
         {
             if (y > 0)
             {
-                StageManager.Instance.TimeManager.Init(y, m, d);
+                g.Date(y, m, d);
             }
-            string last = null;
-            int tries = 0;
-            for (int i = 0; i < 400; i++)
-            {
-                string look = g.Look();
-                string t = Line(look, "PopupPanel/TitleText");
-                if (t == title)
-                {
-                    return Line(look, "PopupPanel/ContentText");
-                }
-                if (t == null)
-                {
-                    g.Run("wait 0.1");
-                    continue;
-                }
-                tries = t == last ? tries + 1 : 0;
-                last = t;
-                string[] buttons = new[] { "LeftButton", "MiddleButton", "RightButton" }.Where(b => look.Contains("PopupPanel/" + b + " [button]")).ToArray();
-                g.Run("click PopupPanel/" + buttons[tries % buttons.Length]);
-                foreach (string panel in new[] { "BudgetControl", "SponsorControl", "SheetControl", "TstateControl", "HdetailControl", "SstateControl" })
-                {
-                    g.Run("call " + panel + ".OnCloseClick");
-                }
-            }
-            throw new Xunit.Sdk.XunitException("no popup " + title + "\n" + g.Look());
-        }
-
-        // The text of the active object whose path ends with path, or null
-        static string Line(string look, string path)
-        {
-            string line = look.Split('\n').FirstOrDefault(l => l.Contains("/" + path + " \""));
-            return line == null ? null : line.Substring(line.IndexOf(" \"") + 2).TrimEnd('"').Replace("校长大人:\\n　　", "");
+            return g.Await(title, 400, 0.1f);
         }
 
         [Fact]
@@ -125,7 +93,8 @@ namespace HeadMaster.Tests
             g.Run("click PopupPanel/MiddleButton");
             Assert.Null(si.GetGradeInfo(3));
         }
-            [Fact]
+
+        [Fact]
         public void ActivityAskShowsPanelsChargesAndIsHeld()
         {
             Game g = Start();

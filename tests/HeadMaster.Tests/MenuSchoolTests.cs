@@ -16,54 +16,30 @@ namespace HeadMaster.Tests
 
         SchoolInfo School { get { return StageManager.Instance.SchoolInfo; } }
 
-        // The text of the one active object whose path ends with the given one.
-        string Text(string path)
-        {
-            return Regex.Match(_game.Look(), "/" + Regex.Escape(path) + " \"(.*)\"").Groups[1].Value;
-        }
-
         int Count(string row)
         {
             return Regex.Matches(_game.Look(), "/" + Regex.Escape(row) + "(#\\d+)?/Child0 ").Count;
         }
 
-        // A new school in its first enrolment, the default plan confirmed: time runs.
+        // A new school in its first enrolment, the default plan confirmed, other popups answered: time runs.
         void Open()
         {
             _game.NewSchool("实验中学");
-            _game.Run("click PopupPanel/MiddleButton");
+            _game.Enrolment();
             _game.Run("call EnrollControl.OnConfirmClick");
+            _game.Settle();
         }
 
         // Days pass until done: bills paid, students admitted, other popups acknowledged or declined, each course plan filled.
         void Play(Func<bool> done, int steps = 400)
         {
-            for (int i = 0; i < steps && !done(); i++)
-            {
-                string look = _game.Look();
-                if (look.Contains("{CourseControl}"))
-                {
-                    _game.Run(Text("OverplusText") == "0" ? "call CourseControl.OnConfirmClick" : "click CourseItem(Clone)/Child2");
-                }
-                else if (look.Contains("{PopupControl}"))
-                {
-                    bool left = look.Contains("PopupPanel/LeftButton [button"), middle = look.Contains("PopupPanel/MiddleButton [button");
-                    string title = Text("PopupPanel/TitleText");
-                    _game.Run("click PopupPanel/" + (title == "月度开支" || title == "新生报名" || !left && !middle ? "Right" : title == "开支提醒" || !left ? "Middle" : "Left") + "Button");
-                }
-                else
-                {
-                    _game.Run(look.Contains("{SponsorControl}") ? "call SponsorControl.OnCloseClick"
-                        : look.Contains("{ScoreControl}") ? "call ScoreControl.OnCloseClick" : "wait 1");
-                }
-            }
-            Assert.True(done(), _game.Look());
+            Assert.True(_game.Until(done, steps, 1, "新生报名"), _game.Look());
         }
 
         // The first term begins (plans made, fees in): clubs can change.
         void Term(int year)
         {
-            StageManager.Instance.TimeManager.Init(year, 8, 31);
+            _game.Date(year, 8, 31);
             Play(() => School.Teach && StageManager.Instance.State == StageState.Work);
         }
 
@@ -123,12 +99,12 @@ namespace HeadMaster.Tests
             _game.Run("call HandleControl.OnMenuClick");
             _game.Run("call HandleControl.OnSchoolClick");
             _game.Run("call HandleControl.OnDetailClick");
-            Assert.Equal("实验中学", Text("StatusControl/NameText"));
-            Assert.Equal(School.Prestige.ToString(), Text("StatusControl/PrestigeText"));
+            Assert.Equal("实验中学", _game.Text("StatusControl/NameText"));
+            Assert.Equal(School.Prestige.ToString(), _game.Text("StatusControl/PrestigeText"));
 
             _game.Run("call StatusControl.OnPrestigeClick");
             Assert.Equal(6, Count("PrestigeItem(Clone)"));
-            Assert.Equal("社会知名度", Text("PrestigeItem(Clone)#6/Child0"));
+            Assert.Equal("社会知名度", _game.Text("PrestigeItem(Clone)#6/Child0"));
             _game.Run("call PrestigeControl.OnCloseClick");
             _game.Run("call StatusControl.OnPointClick");
             Assert.Equal(6, Count("PointItem(Clone)"));
@@ -136,19 +112,19 @@ namespace HeadMaster.Tests
 
             // 100 points up to the next repute level at 1000 each: at most 10万, typed in 万.
             _game.Run("call StatusControl.OnSpreadClick");
-            Assert.Equal("最大10.0万", Text("SpreadControl/UseExtra"));
+            Assert.Equal("最大10.0万", _game.Text("SpreadControl/UseExtra"));
             _game.Run("call SpreadControl.OnConfirmClick");
-            Assert.Equal("请先输入金额！", Text("SpreadControl/PromptText"));
+            Assert.Equal("请先输入金额！", _game.Text("SpreadControl/PromptText"));
             _game.Run("type UseInput 11");
             _game.Run("call SpreadControl.OnConfirmClick");
-            Assert.Equal("金额超过最大限制！", Text("SpreadControl/PromptText"));
+            Assert.Equal("金额超过最大限制！", _game.Text("SpreadControl/PromptText"));
             Assert.Equal(0, School.Repute);
             _game.Run("type UseInput 5");
             _game.Run("call SpreadControl.OnConfirmClick");
             Assert.Equal(950000, School.Money);
             Assert.DoesNotContain("{SpreadControl}", _game.Look());
-            Assert.Equal("50（默默无闻）", Text("StatusControl/ReputeText"));
-            Assert.Equal(School.Prestige.ToString(), Text("StatusControl/PrestigeText"));
+            Assert.Equal("50（默默无闻）", _game.Text("StatusControl/ReputeText"));
+            Assert.Equal(School.Prestige.ToString(), _game.Text("StatusControl/PrestigeText"));
         }
 
         [Fact]
@@ -160,7 +136,7 @@ namespace HeadMaster.Tests
             _game.Run("call HandleControl.OnCorporClick");
             Assert.Equal(4, Count("CorporItem(Clone)"));
             _game.Run("click CorporItem(Clone)/Child3");
-            Assert.Equal("只有在学期中才能进行此操作！", Text("PromptPanel/ContentText"));
+            Assert.Equal("只有在学期中才能进行此操作！", _game.Text("PromptPanel/ContentText"));
             _game.Run("click PromptPanel/MiddleButton");
             _game.Run("call CorporControl.OnCloseClick");
             _game.Run("call HandleControl.OnMenuClick");
@@ -169,20 +145,20 @@ namespace HeadMaster.Tests
             _game.Run("call HandleControl.OnMenuClick");
             _game.Run("call HandleControl.OnCorporClick");
             _game.Run("click CorporItem(Clone)#3/Child3");
-            Assert.Equal("等级不足", Text("PromptPanel/TitleText"));
+            Assert.Equal("等级不足", _game.Text("PromptPanel/TitleText"));
             _game.Run("click PromptPanel/MiddleButton");
             _game.Run("click CorporItem(Clone)/Child3");
             _game.Run("click PromptPanel/RightButton");
             _game.Run("click CorporItem(Clone)#2/Child3");
             _game.Run("click PromptPanel/RightButton");
             Assert.True(School.CorporInfo.HasExist(1) && School.CorporInfo.HasExist(2) && !School.CorporInfo.HasExist(3));
-            Assert.Equal("解散", Text("CorporItem(Clone)/Child3/Child0"));
-            Assert.Equal("0.3", Text("CorporControl/ChangeText"));
+            Assert.Equal("解散", _game.Text("CorporItem(Clone)/Child3/Child0"));
+            Assert.Equal("0.3", _game.Text("CorporControl/ChangeText"));
 
             _game.Run("click CorporItem(Clone)/Child3");
             Assert.False(School.CorporInfo.HasExist(1));
-            Assert.Equal("成立", Text("CorporItem(Clone)/Child3/Child0"));
-            Assert.Equal("0.0", Text("CorporControl/ChangeText"));
+            Assert.Equal("成立", _game.Text("CorporItem(Clone)/Child3/Child0"));
+            Assert.Equal("0.0", _game.Text("CorporControl/ChangeText"));
         }
 
         [Fact]
@@ -197,10 +173,10 @@ namespace HeadMaster.Tests
             _game.Run("click PromptPanel/RightButton");
             Assert.Equal(980000, School.Money);
             Assert.True(School.PolicyInfo.HasExist(2) && !School.PolicyInfo.HasExist(1));
-            Assert.Equal("取消", Text("PolicyItem(Clone)/Child2/Child0"));
+            Assert.Equal("取消", _game.Text("PolicyItem(Clone)/Child2/Child0"));
             _game.Run("click PolicyItem(Clone)/Child2");
             Assert.True(!School.PolicyInfo.HasExist(2) && School.PolicyInfo.HasExist(1));
-            Assert.Equal("实行", Text("PolicyItem(Clone)/Child2/Child0"));
+            Assert.Equal("实行", _game.Text("PolicyItem(Clone)/Child2/Child0"));
             _game.Run("call PolicyControl.OnCloseClick");
             _game.Run("call HandleControl.OnMenuClick");
 
@@ -210,7 +186,7 @@ namespace HeadMaster.Tests
             _game.Run("call HandleControl.OnPolicyClick");
             _game.Run("click PolicyItem(Clone)#4/Child2");
             _game.Run("click PromptPanel/RightButton");
-            Assert.Equal("学校资金不足！", Text("PromptPanel/PromptText"));
+            Assert.Equal("学校资金不足！", _game.Text("PromptPanel/PromptText"));
             Assert.False(School.PolicyInfo.HasExist(30001));
             Assert.Equal(20000, School.Money);
         }
@@ -222,7 +198,7 @@ namespace HeadMaster.Tests
             Play(() => School.TimeManager.CurrentMonth == 8);
             for (int y = 1; y <= last; y++)
             {
-                StageManager.Instance.TimeManager.Init(y, 8, 31);
+                _game.Date(y, 8, 31);
                 Play(() => School.TimeManager.CurrentMonth == 9 && School.Teach && StageManager.Instance.State == StageState.Work);
             }
         }
@@ -240,15 +216,15 @@ namespace HeadMaster.Tests
             _game.Run("call PastControl.OnCloseClick");
             _game.Run("call HandleControl.OnMenuClick");
 
-            StageManager.Instance.TimeManager.Init(4, 8, 31);
+            _game.Date(4, 8, 31);
             Play(() => School.StudentInfo.HisDict.Count > 0 && StageManager.Instance.State == StageState.Work);
             _game.Run("call HandleControl.OnMenuClick");
             _game.Run("call HandleControl.OnSchoolClick");
             _game.Run("call HandleControl.OnPastClick");
             Assert.False(past.PromptText.gameObject.activeSelf);
             Assert.Equal(1, Count("PastItem(Clone)"));
-            Assert.Equal("1", Text("PastItem(Clone)/Child0"));
-            Assert.Equal("--", Text("PastItem(Clone)/Child4"));
+            Assert.Equal("1", _game.Text("PastItem(Clone)/Child0"));
+            Assert.Equal("--", _game.Text("PastItem(Clone)/Child4"));
         }
 
         [Fact]
@@ -259,8 +235,8 @@ namespace HeadMaster.Tests
             _game.Run("call HandleControl.OnSchoolClick");
             _game.Run("call HandleControl.OnBudgetClick");
             Assert.Equal(12, Count("BudgetItem(Clone)"));
-            Assert.Equal("2-6", Text("BudgetItem(Clone)#12/Child0"));
-            Assert.StartsWith("按照预算，到明年6月学校还将剩余", Text("BudgetControl/PromptText"));
+            Assert.Equal("2-6", _game.Text("BudgetItem(Clone)#12/Child0"));
+            Assert.StartsWith("按照预算，到明年6月学校还将剩余", _game.Text("BudgetControl/PromptText"));
             _game.Run("call BudgetControl.OnCloseClick");
             _game.Run("call HandleControl.OnMenuClick");
 
@@ -268,7 +244,7 @@ namespace HeadMaster.Tests
             _game.Run("call HandleControl.OnMenuClick");
             _game.Run("call HandleControl.OnSchoolClick");
             _game.Run("call HandleControl.OnBudgetClick");
-            Assert.Equal("按照预算，今年7月学校的资金将会不足，请提前准备！", Text("BudgetControl/PromptText"));
+            Assert.Equal("按照预算，今年7月学校的资金将会不足，请提前准备！", _game.Text("BudgetControl/PromptText"));
         }
     }
 }

@@ -19,8 +19,9 @@ namespace HeadMaster.Tests
         {
             Game game = new Game();
             game.NewSchool("实验中学");
-            game.Run("click PopupPanel/MiddleButton");
+            game.Enrolment();
             game.Run("call EnrollControl.OnConfirmClick");
+            game.Settle();
             for (int grade = 0; grade < 2; grade++)
             {
                 School.StudentInfo.AppendStudent(0, 3, StudentSkill.Math, 40 + grade);
@@ -145,7 +146,7 @@ namespace HeadMaster.Tests
             Assert.Contains("TretireItem(Clone)#2/Child2 \"1\"", screen);
             game.Run("call TretireControl.OnCloseClick");
 
-            StageManager.Instance.TimeManager.Init(School.TimeManager.CurrentYear, 9, 2);
+            game.Date(School.TimeManager.CurrentYear, 9, 2);
             screen = Open(game, "Teacher", "Retire");
             Assert.Contains("PromptText \"明年8月底教师退休情况如下\"", screen);
         }
@@ -216,8 +217,8 @@ namespace HeadMaster.Tests
             game.Run("call HandleControl.OnMenuClick");
 
             // the other first buildings age keep_year years on, marked by the day's refresh
-            StageManager.Instance.TimeManager.Init(1 + plain.keep_year, 10, 1);
-            game.Run("wait 1.5");
+            game.Date(1 + plain.keep_year, 10, 1);
+            game.Until(() => School.TimeManager.CurrentDay > 1 && StageManager.Instance.State == StageState.Work, 40, 0.5f);
             Assert.Equal(2, School.HardwareInfo.GetAgingCount());
             Assert.Contains("AgingText \"2\"", Open(game, "Hardware", "Hdetail"));
             Assert.Contains("HdetailItem2(Clone)/Child3/Child0 \"翻新\"", game.Run("click LeftList/HdetailItem1(Clone)#2"));

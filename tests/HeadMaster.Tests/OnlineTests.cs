@@ -93,20 +93,10 @@ namespace HeadMaster.Tests
             return output.ToString();
         }
 
-        // Runs the days until the screen shows what is asked for; popups on the way are answered with their left or middle button.
+        // Runs the days until the screen shows what is asked for; popups on the way are answered.
         static void Days(Game game, Func<string, bool> done)
         {
-            for (int i = 0; i < 100; i++)
-            {
-                string look = game.Look();
-                if (done(look))
-                {
-                    return;
-                }
-                game.Run(look.Contains("PopupPanel/LeftButton [button]") ? "click PopupPanel/LeftButton"
-                    : look.Contains("PopupPanel/MiddleButton [button]") ? "click PopupPanel/MiddleButton" : "wait 0.2");
-            }
-            Assert.Fail("not reached");
+            Assert.True(game.Until(() => done(game.Look()), 100, 0.2f), "not reached");
         }
 
         static string Prompt(string key, params object[] args)
@@ -198,9 +188,9 @@ namespace HeadMaster.Tests
             string level = ConfManager.Instance.SchoolLevels[school.Level].name;
 
             // the spending warning of the 25th offers the sponsors; the long ad pays tier 3 once one is ready
-            game.Run("click PopupPanel/MiddleButton");
+            game.Enrolment();
             game.Run("call EnrollControl.OnConfirmClick");
-            StageManager.Instance.TimeManager.Init(1, 7, 24);
+            game.Date(1, 7, 24);
             Days(game, look => look.Contains("PopupPanel/TitleText \"" + ConfManager.Instance.PopupMsgs["ExpendWarn"].title + "\""));
             Assert.Contains(Prompt("SponsorSelect", level, CommonTool.ValueToCStr(small.money), level, CommonTool.ValueToCStr(big.money)),
                 game.Run("click PopupPanel/RightButton"));
@@ -217,7 +207,7 @@ namespace HeadMaster.Tests
             game.Run("call SponsorControl.OnCloseClick");
 
             // next month the short ad pays tier 2
-            StageManager.Instance.TimeManager.Init(1, 7, 31);
+            game.Date(1, 7, 31);
             Days(game, look => look.Contains("MonthText \"8\""));
             game.Run("call HandleControl.OnAddClick");
             game.Run("call SponsorControl.OnSmaClick");

@@ -16,67 +16,18 @@ namespace HeadMaster.Tests
 
         SchoolInfo School { get { return StageManager.Instance.SchoolInfo; } }
 
-        string Title()
-        {
-            Match m = Regex.Match(_game.Look(), "PopupPanel/TitleText \"(.*)\"");
-            return m.Success ? m.Groups[1].Value : null;
-        }
-
-        string Content()
-        {
-            return Regex.Match(_game.Look(), "PopupPanel/ContentText \"(.*)\"").Groups[1].Value;
-        }
-
-        bool Has(string path)
-        {
-            return _game.Look().Contains(path);
-        }
-
-        void Date(int year, int month, int day)
-        {
-            StageManager.Instance.TimeManager.Init(year, month, day);
-        }
-
-        // Days pass until a popup whose title matches shows; other popups are answered on the way
-        // (bills paid, everything else declined or acknowledged).
+        // Days pass (five at a time) until a popup whose title matches shows; other popups are answered on the way.
         bool Until(string title, int days = 40)
         {
-            for (int i = 0; i < days; i++)
-            {
-                string t = Title();
-                if (t == null)
-                {
-                    // 弹窗时时间停住，所以一次可以等几天
-                    _game.Run("wait 5");
-                }
-                else if (Regex.IsMatch(t, title))
-                {
-                    return true;
-                }
-                else
-                {
-                    string look = _game.Look();
-                    string b = t == "月度开支" || !look.Contains("LeftButton [button") && !look.Contains("MiddleButton [button") ? "Right"
-                        : t == "开支提醒" || !look.Contains("LeftButton [button") ? "Middle" : "Left";
-                    _game.Run("click PopupPanel/" + b + "Button");
-                    // 考试等弹窗打开的界面：看过就关
-                    Match panel = Regex.Match(_game.Look(), "\\{(Score|Budget|Sheet|Admit|Tstate|Sponsor)Control\\}");
-                    if (panel.Success)
-                    {
-                        _game.Run("call " + panel.Groups[1].Value + "Control.OnCloseClick");
-                    }
-                }
-            }
-            return false;
+            return _game.Until(() => _game.Title() is string t && Regex.IsMatch(t, title), days, 5);
         }
 
         // A new school with its enrolment screen open.
         void Open()
         {
             _game.NewSchool("实验中学");
-            Assert.True(Until("招生开始"));
-            _game.Run("click PopupPanel/MiddleButton");
-            Assert.True(Has("EnrollPanel {EnrollControl}"));
+            _game.Enrolment();
+            Assert.True(_game.Shows("EnrollPanel {EnrollControl}"));
         }
 
         // A new school whose enrolment is planned, then the given date.
@@ -84,7 +35,7 @@ namespace HeadMaster.Tests
         {
             Open();
             _game.Run("call EnrollControl.OnConfirmClick");
-            Date(year, month, day);
+            _game.Date(year, month, day);
         }
 
         // A school through its first enrolment: the default plan at the given fee, every batch taken.
@@ -98,7 +49,7 @@ namespace HeadMaster.Tests
             {
                 _game.Run("click PopupPanel/RightButton");
             }
-            Date(1, 8, 19);
+            _game.Date(1, 8, 19);
             Assert.True(Until("招生结束"));
             _game.Run("click PopupPanel/MiddleButton");
         }
@@ -106,7 +57,7 @@ namespace HeadMaster.Tests
         // The course plan of each grade offered: the free lessons go to one row (2: mathematics).
         void PlanCourses(int row = 2)
         {
-            while (Has("CoursePanel {CourseControl}"))
+            while (_game.Shows("CoursePanel {CourseControl}"))
             {
                 while (Regex.IsMatch(_game.Look(), "OverplusText \"[1-9]"))
                 {
@@ -147,26 +98,26 @@ namespace HeadMaster.Tests
             long money = School.Money;
             _game.Run("type PlanInput 40");
             _game.Run("call EnrollControl.OnConfirmClick");
-            Assert.False(Has("EnrollPanel {EnrollControl}"));
+            Assert.False(_game.Shows("EnrollPanel {EnrollControl}"));
             Assert.Equal(money - ConfManager.Instance.EnrollSpends[1][1].spend, School.Money);
             Assert.Equal(40, School.EnrollInfo.PlanCount);
             Assert.NotNull(School.StudentInfo.GetGradeInfo(0));
 
             Assert.True(Until("新生报名"));
-            Assert.Matches("又有\\d+名学生前来报名", Content());
+            Assert.Matches("又有\\d+名学生前来报名", _game.Content());
             _game.Run("click PopupPanel/LeftButton");
             Assert.Equal(0, School.StudentInfo.GradeCount(0));
             Assert.True(Until("新生报名"));
-            int count = int.Parse(Regex.Match(Content(), "又有(\\d+)名").Groups[1].Value);
+            int count = int.Parse(Regex.Match(_game.Content(), "又有(\\d+)名").Groups[1].Value);
             money = School.Money;
             _game.Run("click PopupPanel/RightButton");
             Assert.Equal(count, School.StudentInfo.GradeCount(0));
             Assert.Equal(count, School.EnrollInfo.EnrollCount);
             Assert.Equal(money + School.EnrollInfo.EnrollFee, School.Money);
 
-            Date(1, 8, 19);
+            _game.Date(1, 8, 19);
             Assert.True(Until("招生结束"));
-            Assert.Contains("共录取新生" + count + "名", Content());
+            Assert.Contains("共录取新生" + count + "名", _game.Content());
             _game.Run("click PopupPanel/MiddleButton");
             Assert.False(School.EnrollInfo.EnrollFlag);
             Assert.NotNull(School.StudentInfo.GetGradeInfo(0));
@@ -197,14 +148,14 @@ namespace HeadMaster.Tests
             _game.Run("call EmployControl.OnCloseClick");
 
             Assert.True(Until("猎头招聘"));
-            Assert.Contains("开始", Content());
+            Assert.Contains("开始", _game.Content());
             _game.Run("click PopupPanel/MiddleButton");
             Assert.True(Until("猎头招聘"));
-            Assert.Contains("猎头推荐了", Content());
+            Assert.Contains("猎头推荐了", _game.Content());
             _game.Run("click PopupPanel/LeftButton");
             Assert.True(Until("猎头招聘"));
             _game.Run("click PopupPanel/MiddleButton");
-            Assert.True(Has("TstateControl {TstateControl}"));
+            Assert.True(_game.Shows("TstateControl {TstateControl}"));
             _game.Run("call TstateControl.OnCloseClick");
             // 签约费和中介费不够：提示，弹窗留着
             int teachers = School.TeacherInfo.TotalCount;
@@ -219,7 +170,7 @@ namespace HeadMaster.Tests
             Assert.True(School.Money < money);
             Assert.False(School.TeacherInfo.CanEmploy(EmployType.Head));
             Assert.True(Until("猎头招聘", 30));
-            Assert.Contains("结束", Content());
+            Assert.Contains("结束", _game.Content());
             _game.Run("click PopupPanel/MiddleButton");
             Assert.False(School.TeacherInfo.IsEmploy((int)EmployType.Head));
         }
@@ -229,9 +180,9 @@ namespace HeadMaster.Tests
         {
             Enrol();
             int count = School.StudentInfo.GradeCount(0);
-            Date(1, 8, 31);
+            _game.Date(1, 8, 31);
             Assert.True(Until("新学年开学"));
-            Assert.Contains("新生" + count + "名", Content());
+            Assert.Contains("新生" + count + "名", _game.Content());
             long money = School.Money;
             _game.Run("click PopupPanel/MiddleButton");
             Assert.Contains("TitleText \"" + ConfManager.Instance.StudentGrades[1].name + "课程安排\"", _game.Look());
@@ -250,16 +201,16 @@ namespace HeadMaster.Tests
             _game.Run("click PopupPanel/MiddleButton");
             Assert.True(Rank(1) > rank);
 
-            Date(2, 1, 19);
+            _game.Date(2, 1, 19);
             Assert.True(Until("寒假"));
             _game.Run("click PopupPanel/MiddleButton");
             Assert.False(School.Teach);
-            Date(2, 2, 19);
+            _game.Date(2, 2, 19);
             Assert.True(Until("新学期开学"));
             _game.Run("click PopupPanel/MiddleButton");
             PlanCourses();
             Assert.True(School.Teach);
-            Date(2, 6, 4);
+            _game.Date(2, 6, 4);
             Assert.True(Until("暑假"));
             _game.Run("click PopupPanel/MiddleButton");
             Assert.False(School.Teach);
@@ -269,7 +220,7 @@ namespace HeadMaster.Tests
         public void TooManyPeLessonsLetStudentsFall()
         {
             Enrol();
-            Date(1, 8, 31);
+            _game.Date(1, 8, 31);
             Assert.True(Until("新学年开学"));
             _game.Run("click PopupPanel/MiddleButton");
             Assert.Contains("CourseItem(Clone)#10/Child0 \"体育\"", _game.Look());
@@ -287,7 +238,7 @@ namespace HeadMaster.Tests
             Skip(60, 8, 30);
             int teachers = School.TeacherInfo.TotalCount;
             Assert.True(Until("教师退休"));
-            Assert.Contains(teachers + "名", Content());
+            Assert.Contains(teachers + "名", _game.Content());
             _game.Run("click PopupPanel/MiddleButton");
             Assert.Equal(0, School.TeacherInfo.TotalCount);
             Assert.True(Until("招聘推荐"));
@@ -306,16 +257,16 @@ namespace HeadMaster.Tests
             Assert.True(Until("设施老化"));
             int aging = School.HardwareInfo.GetAgingCount();
             Assert.True(aging > 0);
-            Assert.Contains(aging.ToString(), Content());
+            Assert.Contains(aging.ToString(), _game.Content());
             _game.Run("click PopupPanel/RightButton");
-            Assert.True(Has("HdetailControl {HdetailControl}"));
+            Assert.True(_game.Shows("HdetailControl {HdetailControl}"));
             long money = School.Money;
             _game.Run("call HdetailControl.OnAllRenewClick");
             _game.Run("click PromptPanel/RightButton");
             Assert.False(School.HardwareInfo.HaveAging());
             Assert.True(School.Money < money);
             _game.Run("call HdetailControl.OnCloseClick");
-            Assert.Null(Title());
+            Assert.NotEqual("设施老化", _game.Title());
         }
 
         [Fact]
@@ -324,13 +275,13 @@ namespace HeadMaster.Tests
             Enrol();
             string[] names = ConfManager.Instance.ThingItems.Values.Select(t => Regex.Escape(t.name)).ToArray();
             string any = "^(" + string.Join("|", names) + ")$";
-            Date(1, 9, 1);
+            _game.Date(1, 9, 1);
             // 上一件事的结果与新的事件同名：结果只有确定按钮
-            while (Until(any, 120) && !Has("PopupPanel/RightButton [button"))
+            while (Until(any, 120) && !_game.Shows("PopupPanel/RightButton [button"))
             {
                 _game.Run("click PopupPanel/MiddleButton");
             }
-            string title = Title();
+            string title = _game.Title();
             // 钱不够时处理不了，弹窗留着
             long money = School.Money;
             School.DecreaseMoney(money);
@@ -344,7 +295,7 @@ namespace HeadMaster.Tests
                 {
                     _game.Run("click PopupPanel/MiddleButton");
                     Assert.Matches("\\{(Budget|Tstate)Control\\}", _game.Look());
-                    _game.Run("call " + (Has("{BudgetControl}") ? "Budget" : "Tstate") + "Control.OnCloseClick");
+                    _game.Run("call " + (_game.Shows("{BudgetControl}") ? "Budget" : "Tstate") + "Control.OnCloseClick");
                 }
                 _game.Run("click PopupPanel/RightButton");
                 Assert.Equal(money - conf.use_money, School.Money);
@@ -354,13 +305,22 @@ namespace HeadMaster.Tests
                 Assert.Equal(-conf.use_money, School.Money);
             }
             // 结果：同名、只有确定按钮（有的处理没有结果，等下一件事的也行）
-            while (Until(any, 90) && Has("PopupPanel/RightButton [button"))
+            while (Until(any, 90) && _game.Shows("PopupPanel/RightButton [button"))
             {
                 _game.Run("click PopupPanel/LeftButton");
             }
             Assert.DoesNotContain("LeftButton [button", _game.Look());
+            // 排在后面的弹窗（如月初的开支）可以接着出来
             _game.Run("click PopupPanel/MiddleButton");
-            Assert.Null(Title());
+            Assert.NotEqual(title, _game.Title());
+        }
+
+        // The given day passes, popups on the way answered: whether one whose title matches shows.
+        bool Pass(int year, int month, int day, string title)
+        {
+            _game.Date(year, month, day);
+            return _game.Until(() => _game.Title() is string t && Regex.IsMatch(t, title)
+                || School.TimeManager.CurrentDay != day && StageManager.Instance.State == StageState.Work, 40, 0.2f) && _game.Title() != null;
         }
 
         [Fact]
@@ -370,16 +330,15 @@ namespace HeadMaster.Tests
             Enrol(2);
             School.IncreaseRepute(-School.Repute);
             bool seen_in = false, seen_out = false;
-            for (int i = 0; i < 60 && !(seen_in && seen_out); i++)
+            for (int i = 0; i < 200 && !(seen_in && seen_out); i++)
             {
-                Date(1, 8, 24);
-                if (!Until("转学申请|学生转出", 1))
+                if (!Pass(1, 8, 24, "转学申请|学生转出"))
                 {
                     continue;
                 }
                 int before = School.StudentInfo.GradeCount(0);
-                int count = int.Parse(Regex.Match(Content(), "有(\\d+)名").Groups[1].Value);
-                if (Title() == "转学申请")
+                int count = int.Parse(Regex.Match(_game.Content(), "有(\\d+)名").Groups[1].Value);
+                if (_game.Title() == "转学申请")
                 {
                     long money = School.Money;
                     _game.Run("click PopupPanel/RightButton");
@@ -396,21 +355,26 @@ namespace HeadMaster.Tests
             }
             Assert.True(seen_in && seen_out);
 
-            Date(1, 8, 31);
+            _game.Date(1, 8, 31);
             Assert.True(Until("新学年开学"));
             _game.Run("click PopupPanel/MiddleButton");
             PlanCourses();
             // 下学期：退费时钱不够，先贷款
-            for (int i = 0; i < 60; i++)
+            for (int i = 0; i < 200; i++)
             {
                 School.DecreaseMoney(School.Money);
-                Date(2, 2, 14);
-                if (!Until("学生转出", 1))
+                if (!Pass(2, 2, 14, "学生转出"))
                 {
                     continue;
                 }
+                // 只转走免学费的学生时不退费，也就不用贷款：让他们走，再等
+                if (!_game.Shows("PopupPanel/MiddleButton [button]"))
+                {
+                    _game.Run("click PopupPanel/LeftButton");
+                    continue;
+                }
                 int before = School.StudentInfo.GradeCount(1);
-                int count = int.Parse(Regex.Match(Content(), "有(\\d+)名").Groups[1].Value);
+                int count = int.Parse(Regex.Match(_game.Content(), "有(\\d+)名").Groups[1].Value);
                 _game.Run("click PopupPanel/RightButton");
                 Assert.Contains(ConfManager.Instance.PromptKeys["MoneyLess"], _game.Look());
                 _game.Run("click PopupPanel/MiddleButton");

@@ -25,34 +25,9 @@ namespace HeadMaster.Tests
             Commands.Frames(Commands.FramesAfter);
         }
 
-        bool Shows(string line)
-        {
-            return _game.Look().Contains(line);
-        }
-
         string Header(string field)
         {
-            string line = _game.Look().Split('\n').First(l => l.Contains("ShowControl/" + field + " "));
-            return line.Substring(line.IndexOf('"')).Trim('"');
-        }
-
-        // Answers the open popups (declining where there is a choice) and confirms the enrolment plan.
-        void Settle()
-        {
-            for (int i = 0; i < 50; i++)
-            {
-                string look = _game.Look();
-                if (look.Contains("EnrollPanel {EnrollControl}"))
-                    _game.Run("call EnrollControl.OnConfirmClick");
-                else if (look.Contains("PopupPanel/LeftButton [button]"))
-                    _game.Run("click PopupPanel/LeftButton");
-                else if (look.Contains("PopupPanel/MiddleButton [button]"))
-                    _game.Run("click PopupPanel/MiddleButton");
-                else if (StageManager.Instance.State == StageState.Popup)
-                    _game.Run("wait 0.1");
-                else
-                    return;
-            }
+            return _game.Text("ShowControl/" + field);
         }
 
         // 存档的内容：学校、事件队列、触发器和日期（表的键按序排列，字典的次序不算）
@@ -88,12 +63,12 @@ namespace HeadMaster.Tests
         [Fact]
         public void StartOpensTheSlots_QuitEndsTheProgram()
         {
-            Assert.False(Shows("SaveControl {SaveControl}"));
+            Assert.False(_game.Shows("SaveControl {SaveControl}"));
             _game.Run("call StartManager.OnStartClick");
-            Assert.True(Shows("Slot1/CreateButton [button]") && Shows("Slot3/CreateButton [button]"));
+            Assert.True(_game.Shows("Slot1/CreateButton [button]") && _game.Shows("Slot3/CreateButton [button]"));
             // 没有服务器的回复：“更多游戏”一直不出现
             _game.Run("wait 1");
-            Assert.False(Shows("MoreButton"));
+            Assert.False(_game.Shows("MoreButton"));
             _game.Run("call StartManager.OnExitClick");
             Assert.True(Host.QuitRequested);
         }
@@ -102,59 +77,59 @@ namespace HeadMaster.Tests
         public void Slots_ContinueReopenDelete_EachConfirmedOrCancelled()
         {
             _game.NewSchool("甲中学");
-            Settle();
+            _game.Settle();
             Menu("OnSaveClick");
             Menu("OnExitClick");
             _game.Run("call StartManager.OnStartClick");
-            Assert.True(Shows("Slot1/NameText \"甲中学\"") && Shows("Slot1/DateText \"1年7月1日\""));
-            Assert.True(Shows("Slot2/CreateButton [button]"));
+            Assert.True(_game.Shows("Slot1/NameText \"甲中学\"") && _game.Shows("Slot1/DateText \"1年7月1日\""));
+            Assert.True(_game.Shows("Slot2/CreateButton [button]"));
 
             _game.Run("click Slot1/ReopenButton");
-            Assert.True(Shows("NContentText \"确认重开甲中学存档吗？\""));
+            Assert.True(_game.Shows("NContentText \"确认重开甲中学存档吗？\""));
             _game.Run("click NCancelButton");
-            Assert.False(Shows("NextPanel"));
+            Assert.False(_game.Shows("NextPanel"));
             _game.Run("click Slot1/DeleteButton");
-            Assert.True(Shows("NContentText \"确认删除甲中学存档吗？\""));
+            Assert.True(_game.Shows("NContentText \"确认删除甲中学存档吗？\""));
             _game.Run("click NCancelButton");
-            Assert.True(Shows("Slot1/ContinueButton [button]"));
+            Assert.True(_game.Shows("Slot1/ContinueButton [button]"));
 
             _game.Run("click Slot1/ContinueButton");
-            Assert.True(Shows("ShowControl/NameText \"甲中学\"") && !Shows("SaveControl {SaveControl}"));
+            Assert.True(_game.Shows("ShowControl/NameText \"甲中学\"") && !_game.Shows("SaveControl {SaveControl}"));
             Menu("OnExitClick");
             _game.Run("call StartManager.OnStartClick");
             _game.Run("click Slot1/ReopenButton");
             _game.Run("click NConfirmButton");
-            Assert.True(Shows("CreatePanel {CreateManager}"));
+            Assert.True(_game.Shows("CreatePanel {CreateManager}"));
             Assert.Null(GameControl.Instance.DataManager.Get(1));
             _game.Run("type NameInput 乙中学");
             _game.Run("call CreateManager.OnConfirmClick");
             while (StageManager.Instance.State == StageState.Guide)
                 _game.Run("call GuideControl.OnButtonClick");
-            Settle();
+            _game.Settle();
             Menu("OnSaveClick");
             Menu("OnExitClick");
 
             _game.Run("call StartManager.OnStartClick");
-            Assert.True(Shows("Slot1/NameText \"乙中学\""));
+            Assert.True(_game.Shows("Slot1/NameText \"乙中学\""));
             _game.Run("click Slot1/DeleteButton");
             _game.Run("click NConfirmButton");
-            Assert.True(Shows("Slot1/CreateButton [button]") && !Shows("Slot1/NameText") && !Shows("NextPanel"));
-            Assert.True(Shows("SaveControl {SaveControl}"));
+            Assert.True(_game.Shows("Slot1/CreateButton [button]") && !_game.Shows("Slot1/NameText") && !_game.Shows("NextPanel"));
+            Assert.True(_game.Shows("SaveControl {SaveControl}"));
         }
 
         [Fact]
         public void Slot_WhoseDataCannotBeRead_ShowsTheWarning()
         {
             _game.NewSchool("甲中学");
-            Settle();
+            _game.Settle();
             Menu("OnSaveClick");
             Restart();
             PlayerPrefs.SetString("Data1", "损坏的存档");
             _game.Run("call StartManager.OnStartClick");
             _game.Run("click Slot1/ContinueButton");
-            Assert.True(Shows("WarnPanel") && Shows("SaveControl {SaveControl}") && !Shows("StageManager"));
+            Assert.True(_game.Shows("WarnPanel") && _game.Shows("SaveControl {SaveControl}") && !_game.Shows("StageManager"));
             _game.Run("click WConfirmButton");
-            Assert.False(Shows("WarnPanel"));
+            Assert.False(_game.Shows("WarnPanel"));
         }
 
         [Fact]
@@ -164,10 +139,10 @@ namespace HeadMaster.Tests
             _game.Run("click Slot2/CreateButton");
             _game.Run("type NameInput 旧名字");
             _game.Run("call CreateManager.OnBackClick");
-            Assert.True(Shows("StartPanel {StartManager}") && !Shows("CreatePanel"));
+            Assert.True(_game.Shows("StartPanel {StartManager}") && !_game.Shows("CreatePanel"));
             _game.Run("call StartManager.OnStartClick");
             _game.Run("click Slot2/CreateButton");
-            Assert.True(Shows("NameInput [input] \"\""));
+            Assert.True(_game.Shows("NameInput [input] \"\""));
             _game.Run("type NameInput 实验中学");
             _game.Run("call CreateManager.OnConfirmClick");
             Assert.Equal("实验中学", StageManager.Instance.SchoolInfo.Name);
@@ -189,16 +164,16 @@ namespace HeadMaster.Tests
             {
                 string line = string.Format(ConfManager.Instance.GuideMsgs[i].msg, "实验中学");
                 // 正在打字：只显示一部分
-                Assert.False(Shows("TalkText \"" + line + "\""));
+                Assert.False(_game.Shows("TalkText \"" + line + "\""));
                 if (i == steps)
                     _game.Run("wait 3");
                 else
                     _game.Run("call GuideControl.OnButtonClick");
-                Assert.True(Shows("TalkText \"" + line + "\""));
+                Assert.True(_game.Shows("TalkText \"" + line + "\""));
                 Assert.Equal(StageState.Guide, StageManager.Instance.State);
                 _game.Run("call GuideControl.OnButtonClick");
             }
-            Assert.False(Shows("GuideControl"));
+            Assert.False(_game.Shows("GuideControl"));
             Assert.Equal(money + ConfManager.Instance.SchoolParams["MoneyInit"], StageManager.Instance.SchoolInfo.Money);
             Assert.Equal(area + ConfManager.Instance.SchoolParams["AreaInit"], StageManager.Instance.SchoolInfo.Area);
             Assert.NotEqual(StageState.Guide, StageManager.Instance.State);
@@ -216,13 +191,13 @@ namespace HeadMaster.Tests
             Assert.Equal("0人", Header("StudentText"));
 
             // 录取报名的学生：人数和资金跟着变
-            Settle();
+            _game.Settle();
             for (int i = 0; i < 10 && school.StudentInfo.TotalCount1 == 0; i++)
             {
                 _game.Run("wait 1.1");
-                if (Shows("PopupPanel/RightButton/Child0 \"录取\""))
+                if (_game.Shows("PopupPanel/RightButton/Child0 \"录取\""))
                     _game.Run("click PopupPanel/RightButton");
-                Settle();
+                _game.Settle();
             }
             Assert.NotEqual(0, school.StudentInfo.TotalCount1);
             Assert.Equal(school.StudentInfo.TotalCount1 + "人", Header("StudentText"));
@@ -252,7 +227,7 @@ namespace HeadMaster.Tests
             Assert.Equal(StageState.Popup, StageManager.Instance.State);
             _game.Run("wait 2");
             Assert.Equal(1, time.CurrentDay);
-            Settle();
+            _game.Settle();
 
             time.Init(1, 7, 1);
             _game.Run("call HandleControl.OnMenuClick");
@@ -265,7 +240,7 @@ namespace HeadMaster.Tests
             Assert.Equal(2, time.CurrentDay);
             Assert.Equal("2", Header("DayText"));
 
-            Settle();
+            _game.Settle();
             time.Init(1, 7, 2);
             GameControl.Instance.SetSpeed(2);
             _game.Run("wait 0.4");
@@ -274,22 +249,22 @@ namespace HeadMaster.Tests
             Assert.Equal(3, time.CurrentDay);
 
             // 8月1日：自动存档，存下当天排队的事件
-            Settle();
+            _game.Settle();
             time.Init(1, 7, 31);
             _game.Run("wait 0.55");
             Assert.Equal((8, 1), (time.CurrentMonth, time.CurrentDay));
             string popup = _game.Look().Split('\n').First(l => l.Contains("PopupPanel/TitleText"));
-            Settle();
+            _game.Settle();
             Menu("OnExitClick");
             _game.Run("call StartManager.OnStartClick");
-            Assert.True(Shows("AutoPanel/NameText \"实验中学\"") && Shows("AutoPanel/DateText \"1年8月1日\""));
+            Assert.True(_game.Shows("AutoPanel/NameText \"实验中学\"") && _game.Shows("AutoPanel/DateText \"1年8月1日\""));
             _game.Run("click AutoPanel/ContinueButton");
             Assert.Equal((8, 1), (time.CurrentMonth, time.CurrentDay));
-            Assert.True(Shows(popup));
+            Assert.True(_game.Shows(popup));
             Assert.Equal(1, GameControl.Instance.DataManager.GetIdent());
 
             // 关掉自动存档：9月1日不再存
-            Settle();
+            _game.Settle();
             Menu("OnSetupClick");
             _game.Run("call SetupControl.SaveOpenClick");
             _game.Run("call SetupControl.OnCloseClick");
@@ -304,13 +279,13 @@ namespace HeadMaster.Tests
         public void MenuSave_LoadedAfterRestart_GivesBackTheSameSchoolDateAndEvents()
         {
             _game.NewSchool("实验中学");
-            Settle();
+            _game.Settle();
             for (int i = 0; i < 3; i++)
             {
                 _game.Run("wait 1.1");
-                if (Shows("PopupPanel/RightButton/Child0 \"录取\""))
+                if (_game.Shows("PopupPanel/RightButton/Child0 \"录取\""))
                     _game.Run("click PopupPanel/RightButton");
-                Settle();
+                _game.Settle();
             }
             Menu("OnSaveClick");
             string saved = Saved();
@@ -326,11 +301,11 @@ namespace HeadMaster.Tests
         public void Settings_SpeedAutosaveMusicAndSound_KeptAcrossRestarts()
         {
             _game.NewSchool("实验中学");
-            Settle();
+            _game.Settle();
             Menu("OnSetupClick");
             // 没有购买加速：显示说明文字而不是速度按钮
-            Assert.True(Shows("SetupControl/SpeedText") && !Shows("SpeedPanel"));
-            Assert.True(Shows("SetupControl/SaveOpenBtn") && Shows("SetupControl/MusicOpenBtn") && Shows("SetupControl/EffctOpenBtn"));
+            Assert.True(_game.Shows("SetupControl/SpeedText") && !_game.Shows("SpeedPanel"));
+            Assert.True(_game.Shows("SetupControl/SaveOpenBtn") && _game.Shows("SetupControl/MusicOpenBtn") && _game.Shows("SetupControl/EffctOpenBtn"));
             _game.Run("call SetupControl.SaveOpenClick");
             _game.Run("call SoundControl.MusicOpenClick");
             _game.Run("call SoundControl.EffctOpenClick");
@@ -342,14 +317,14 @@ namespace HeadMaster.Tests
             _game.Run("call CreateManager.OnConfirmClick");
             while (StageManager.Instance.State == StageState.Guide)
                 _game.Run("call GuideControl.OnButtonClick");
-            Settle();
+            _game.Settle();
             // 新的日历按存下的速度走：半秒一天
-            StageManager.Instance.TimeManager.Init(1, 7, 1);
+            _game.Date(1, 7, 1);
             _game.Run("wait 0.55");
             Assert.Equal(2, StageManager.Instance.TimeManager.CurrentDay);
-            Settle();
+            _game.Settle();
             Menu("OnSetupClick");
-            Assert.True(Shows("SetupControl/SaveCloseBtn") && Shows("SetupControl/MusicCloseBtn") && Shows("SetupControl/EffctCloseBtn"));
+            Assert.True(_game.Shows("SetupControl/SaveCloseBtn") && _game.Shows("SetupControl/MusicCloseBtn") && _game.Shows("SetupControl/EffctCloseBtn"));
             _game.Run("call SetupControl.SaveCloseClick");
             _game.Run("call SoundControl.MusicCloseClick");
             _game.Run("call SoundControl.EffctCloseClick");
