@@ -93,6 +93,33 @@ namespace HeadMaster.Tests
         }
 
         [Fact]
+        public void AchievementsListMedalsThenStoriesThenContestsEachWithItsCount()
+        {
+            Open();
+            GameControl.Instance.SetSpeed(10);
+            // The class skipped its enrolment: ten maths pupils join it.
+            Pass(1, 8, 31);
+            StudentInfo si = School.StudentInfo;
+            si.AppendStudent(1, 1, StudentSkill.Math, 10);
+            si.AddSkill((int)StudentSkill.Music, 10);
+            si.AddSkill((int)StudentSkill.Art, 10);
+            School.TeacherInfo.AppendTeachers(1, (int)StudentSkill.Math, 30);
+            // The maths contest (10/10-11/20), a story (11/15) and a medal (12/15).
+            _game.Date(1, 10, 9);
+            Play(() => si.MedalData.GetCount(2) == 1 && StageManager.Instance.State == StageState.Work);
+            _game.Run("call HandleControl.OnMenuClick");
+            _game.Run("call HandleControl.OnSchoolClick");
+            _game.Run("call HandleControl.OnAchieveClick");
+            Assert.Equal(3, Count("AchieveItem(Clone)"));
+            Assert.Equal("艺术之星", _game.Text("AchieveItem(Clone)/Child1"));
+            Assert.Equal("1", _game.Text("AchieveItem(Clone)/Child2"));
+            Assert.Equal("校园歌手大赛夺冠", _game.Text("AchieveItem(Clone)#2/Child1"));
+            Assert.Equal("3", _game.Text("AchieveItem(Clone)#3/Child0"));
+            Assert.Equal("全国中学生数学联赛一等奖", _game.Text("AchieveItem(Clone)#3/Child1"));
+            Assert.Equal(si.GetTotalCtest(1).ToString(), _game.Text("AchieveItem(Clone)#3/Child2"));
+        }
+
+        [Fact]
         public void StatusListsPrestigeAndPointsAndBuysReputeWithinTheCap()
         {
             Open();
@@ -191,40 +218,62 @@ namespace HeadMaster.Tests
             Assert.Equal(20000, School.Money);
         }
 
-        // Students admitted through the first enrolment, then the first term of each year up to the last.
-        void Years(int last)
+        // Two classes admitted (years 1 and 2) and moved up to the first term of year 3, at speed 10.
+        void Years()
         {
             Open();
+            GameControl.Instance.SetSpeed(10);
             Play(() => School.TimeManager.CurrentMonth == 8);
-            for (int y = 1; y <= last; y++)
-            {
-                _game.Date(y, 8, 31);
-                Play(() => School.TimeManager.CurrentMonth == 9 && School.Teach && StageManager.Instance.State == StageState.Work);
-            }
+            Pass(1, 8, 31);
+            Pass(2, 6, 30);
+            Pass(3, 8, 31);
+        }
+
+        // From the date to the first term's start.
+        void Pass(int y, int m, int d)
+        {
+            _game.Date(y, m, d);
+            Play(() => School.TimeManager.CurrentMonth == 9 && School.Teach && StageManager.Instance.State == StageState.Work);
+        }
+
+        string Past()
+        {
+            _game.Run("call HandleControl.OnMenuClick");
+            _game.Run("call HandleControl.OnSchoolClick");
+            _game.Run("call HandleControl.OnPastClick");
+            string look = _game.Look();
+            _game.Run("call PastControl.OnCloseClick");
+            _game.Run("call HandleControl.OnMenuClick");
+            return look;
         }
 
         [Fact]
         public void PastYearsListEachGraduatedClassOnceItIsThreeYearsOld()
         {
-            Years(3);
-            _game.Run("call HandleControl.OnMenuClick");
-            _game.Run("call HandleControl.OnSchoolClick");
-            _game.Run("call HandleControl.OnPastClick");
+            Years();
             PastControl past = StageManager.Instance.GetComponent<HandleControl>().PastControl;
+            Assert.DoesNotContain("PastItem", Past());
             Assert.True(past.PromptText.gameObject.activeSelf);
-            Assert.DoesNotContain("PastItem", _game.Look());
-            _game.Run("call PastControl.OnCloseClick");
-            _game.Run("call HandleControl.OnMenuClick");
 
-            _game.Date(4, 8, 31);
-            Play(() => School.StudentInfo.HisDict.Count > 0 && StageManager.Instance.State == StageState.Work);
-            _game.Run("call HandleControl.OnMenuClick");
-            _game.Run("call HandleControl.OnSchoolClick");
-            _game.Run("call HandleControl.OnPastClick");
+            // Class 1 leaves without its exam; class 2 still in its third year is not listed.
+            Pass(4, 8, 31);
+            Assert.Single(Regex.Matches(Past(), "PastItem\\(Clone\\)(#\\d+)?/Child0 "));
             Assert.False(past.PromptText.gameObject.activeSelf);
-            Assert.Equal(1, Count("PastItem(Clone)"));
-            Assert.Equal("1", _game.Text("PastItem(Clone)/Child0"));
-            Assert.Equal("--", _game.Text("PastItem(Clone)/Child4"));
+
+            // Class 2 sits the entrance exam and leaves: listed newest first, each with its own results.
+            Pass(5, 6, 6);
+            HTestData exam = School.StudentInfo.HisDict[2].HTestData;
+            Func<int, string> rate = n => (Enumerable.Range(1, n).Sum(l => exam.GetAdmit(l)) * 100.0 / School.StudentInfo.HisDict[2].TotalCount).ToString("F2");
+            string look = Past();
+            Assert.Equal(2, Regex.Matches(look, "PastItem\\(Clone\\)(#\\d+)?/Child0 ").Count);
+            Assert.Contains("PastItem(Clone)/Child0 \"2\"", look);
+            Assert.Contains("PastItem(Clone)/Child1 \"" + rate(3) + "\"", look);
+            Assert.Contains("PastItem(Clone)/Child2 \"" + rate(2) + "\"", look);
+            Assert.Contains("PastItem(Clone)/Child3 \"" + rate(1) + "\"", look);
+            Assert.Contains("PastItem(Clone)/Child4 \"" + (exam.First ? exam.ScoreRank[0].ToString() : "--") + "\"", look);
+            Assert.Contains("PastItem(Clone)#2/Child0 \"1\"", look);
+            Assert.Contains("PastItem(Clone)#2/Child1 \"0.00\"", look);
+            Assert.Contains("PastItem(Clone)#2/Child4 \"--\"", look);
         }
 
         [Fact]
