@@ -86,7 +86,8 @@ namespace HeadMaster.Tests
             g.Run("click PopupPanel/LeftButton");
             Await(g, 0, 0, 0, "上级奖励");
             money = School.Money;
-            g.Run("click PopupPanel/MiddleButton");
+            // 不点按钮，弹窗5秒后自动关闭，拨款照样到账
+            g.Run("wait 5.1");
             Assert.True(School.Money > money + 50000);
 
             Assert.Equal("3-4学年的高考全部结束了，高三学生毕业离校。", Await(g, 4, 7, 19, "高考结束"));
@@ -127,7 +128,7 @@ namespace HeadMaster.Tests
             Game g = Start();
             School.StudentInfo.AppendStudent(0, 3, StudentSkill.Math, 10);
             School.StudentInfo.EnterNewYear();
-            School.TeacherInfo.AppendTeachers(1, (int)StudentSkill.Math, 30);
+            School.TeacherInfo.AppendTeachers(1, (int)StudentSkill.Math, 4);
             Assert.Equal("全国中学生数学联赛开始了，学校的学生们正在为争夺一等奖而努力。", Await(g, 1, 10, 9, "竞赛开始"));
             g.Run("click PopupPanel/MiddleButton");
             string content = Await(g, 1, 11, 19, "竞赛结果");

@@ -173,6 +173,20 @@ namespace HeadMaster.Tests
             Assert.Contains("结束", _game.Content());
             _game.Run("click PopupPanel/MiddleButton");
             Assert.False(School.TeacherInfo.IsEmploy((int)EmployType.Head));
+
+            // 再次招聘，中途亲手终止：同样开始、同样结束
+            _game.Run("call HandleControl.OnEmployClick");
+            _game.Run("click EmployItem(Clone)#3/Child2");
+            _game.Run("click PromptPanel/RightButton");
+            _game.Run("call EmployControl.OnCloseClick");
+            Assert.True(Until("猎头招聘"));
+            Assert.Contains("开始", _game.Content());
+            _game.Run("click PopupPanel/MiddleButton");
+            _game.Run("call HandleControl.OnEmployClick");
+            _game.Run("click EmployItem(Clone)#3/Child2");
+            _game.Run("call EmployControl.OnCloseClick");
+            Assert.True(Until("猎头招聘", 1));
+            Assert.Contains("结束", _game.Content());
         }
 
         [Fact]
@@ -368,13 +382,14 @@ namespace HeadMaster.Tests
                     continue;
                 }
                 // 只转走免学费的学生时不退费，也就不用贷款：让他们走，再等
+                int before = School.StudentInfo.GradeCount(1);
+                int count = int.Parse(Regex.Match(_game.Content(), "有(\\d+)名").Groups[1].Value);
                 if (!_game.Shows("PopupPanel/MiddleButton [button]"))
                 {
                     _game.Run("click PopupPanel/LeftButton");
+                    Assert.Equal(before - count, School.StudentInfo.GradeCount(1));
                     continue;
                 }
-                int before = School.StudentInfo.GradeCount(1);
-                int count = int.Parse(Regex.Match(_game.Content(), "有(\\d+)名").Groups[1].Value);
                 _game.Run("click PopupPanel/RightButton");
                 Assert.Contains(ConfManager.Instance.PromptKeys["MoneyLess"], _game.Look());
                 _game.Run("click PopupPanel/MiddleButton");
@@ -382,11 +397,39 @@ namespace HeadMaster.Tests
                 Assert.True(School.RestLoan > 0);
                 long money = School.Money;
                 _game.Run("click PopupPanel/RightButton");
+                // 付了钱，学生留下
                 Assert.True(School.Money < money);
-                Assert.Equal(before - count, School.StudentInfo.GradeCount(1));
+                Assert.Equal(before, School.StudentInfo.GradeCount(1));
                 return;
             }
             Assert.Fail("no transfer out");
+        }
+
+        [Fact]
+        public void HousingTransfersCountOnlyTheStudentsInSchool()
+        {
+            // 已经高考完的毕业班还在名单里，但不住校：校舍只要装得下在校生
+            Skip(1, 8, 24);
+            StudentInfo si = School.StudentInfo;
+            si.AppendStudent(0, 3, StudentSkill.None, School.HardwareInfo.StudentCapacity());
+            si.EnterNewYear(); si.EnterNewYear(); si.EnterNewYear();
+            si.GetGradeInfo(3).HTestData.State = HTestState.Over;
+            si.EnterEnroll();
+            si.AppendStudent(0, 3, StudentSkill.None, 20);
+            for (int i = 0; i < 200; i++)
+            {
+                if (!Pass(1, 8, 24, "转学申请|学生转出"))
+                {
+                    continue;
+                }
+                if (_game.Content().Contains("住宿条件"))
+                {
+                    Assert.Equal("转学申请", _game.Title());
+                    return;
+                }
+                _game.Run(_game.Shows("PopupPanel/LeftButton [button]") ? "click PopupPanel/LeftButton" : "click PopupPanel/MiddleButton");
+            }
+            Assert.Fail("no transfer for housing");
         }
     }
 }

@@ -92,6 +92,7 @@ namespace HeadMaster.Data
 			// dictionary, so it is still saved.
 			data.Days = 0;
 			data.CD = 0;
+			DoChangeEvent(OnEmployStop, id);
 		}
 		
 		// 开始招聘

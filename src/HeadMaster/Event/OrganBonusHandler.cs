@@ -47,8 +47,10 @@ namespace HeadMaster.Event
             {
                 OnBonusClick(money);
             });
-            // Closing runs the base OnClick, which shows no IncreaseMoney call here.
-            _popup_control.SetClose(OnClick, 5);
+            _popup_control.SetClose(() =>
+            {
+                OnBonusClick(money);
+            }, 5);
         }
 
         protected virtual void OnBonusClick(long money)

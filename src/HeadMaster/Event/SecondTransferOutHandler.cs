@@ -108,8 +108,6 @@ namespace HeadMaster.Event
 
         protected virtual void OnBackClick()
         {
-            // Paying goes through OnClick after the money is taken, so the students are removed
-            // even when the charge is paid.
             int charge = _event_info._args.ContainsKey("charge") ? int.Parse(_event_info._args["charge"].ToString()) : 0;
 
             // On failure the popup stays open with a prompt, so the player can take a loan and try
@@ -119,7 +117,7 @@ namespace HeadMaster.Event
                 return;
             }
 
-            OnClick();
+            Finish();
 
         }
 

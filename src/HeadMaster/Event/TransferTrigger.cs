@@ -112,7 +112,7 @@ namespace HeadMaster.Event
             switch (type)
             {
                 case TransferType.Hardware:
-                    return _school_info.HardwareInfo.StudentCapacity() < _school_info.StudentInfo.TotalCount;
+                    return _school_info.HardwareInfo.StudentCapacity() < _school_info.StudentInfo.TotalCount1;
                 case TransferType.Charge:
                     foreach (EnrollCharge c in ConfManager.Instance.EnrollCharges[_school_info.Level])
                     {
