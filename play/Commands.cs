@@ -185,10 +185,11 @@ namespace Play
         {
             List<string> lines = new List<string>();
             List<KeyValuePair<string, GameObject>> all = Objects(Host.Roots, string.Empty);
-            // 代码自己开关的对象（游戏组件的 GameObject 字段，如 MenuPanel）：没有别的可列时记 [shown]
+            // 代码自己开关的对象（游戏组件的 GameObject 字段和组件字段所在的对象，如 MenuPanel、RankControl.PromptText）：
+            // 没有别的可列时记 [shown]
             HashSet<GameObject> toggled = new HashSet<GameObject>(all.SelectMany(p => p.Value.GetComponents<MonoBehaviour>())
-                .SelectMany(c => c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)
-                    .Where(f => f.FieldType == typeof(GameObject)).Select(f => (GameObject)f.GetValue(c))));
+                .SelectMany(c => c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => f.GetValue(c)))
+                .Select(v => v is Component k ? k.gameObject : v as GameObject));
             foreach (KeyValuePair<string, GameObject> p in all)
             {
                 GameObject o = p.Value;

@@ -161,7 +161,7 @@ namespace HeadMaster.Tests
             game.Run("call HandleControl.OnSaveClick");
             game.Run("call HandleControl.OnRankClick");
             Until(() => game.Look().Contains("RankText \"" + Prompt("RankShow", "--") + "\""));
-            Assert.True(StageManager.Instance.GetComponent<HandleControl>().RankControl.PromptText.gameObject.activeSelf);
+            Assert.Contains("RankControl/PromptText [shown]", game.Look());
             game.Run("call RankControl.OnCloseClick");
             Assert.DoesNotContain(Prompt("RankPrompt", "实验中学", 1, 0), game.Look());
             Assert.Equal("示例开发组", GameControl.Instance.RandomSponsor(2));
