@@ -37,7 +37,7 @@ namespace HeadMaster.Server
         // 排行榜最多返回的条数
         private const int RankCount = 100;
 
-        private const string DefaultGame = "{\"1\":{\"version\":\"1.0.0\",\"update\":\"https://www.3839.com/a/106261.htm\",\"other\":\"http://yxzm.example:8080/yxzm/more.html\",\"forum\":\"https://bbs.3839.com/forum-142.htm\",\"active\":1}}";
+        private const string DefaultGame = "{\"1\":{\"version\":\"1.0.0\",\"update\":\"http://yxzm.example:8080/yxzm/update.html\",\"other\":\"http://yxzm.example:8080/yxzm/more.html\",\"forum\":\"http://yxzm.example:8080/yxzm/forum.html\",\"active\":1}}";
         private const string DefaultSponsor = "{\"1\":[\"街口文具店\",\"育苗书屋\",\"阳光早餐铺\"],\"2\":[\"启明教育基金会\",\"青禾印刷厂\",\"远航体育用品\"],\"3\":[\"华章出版社\",\"北辰科技公司\",\"长风建设集团\"],\"4\":[\"星河电子集团\",\"鼎盛实业集团\",\"瀚海教育基金会\"],\"5\":[\"寰宇控股集团\",\"天穹航空公司\",\"百川投资集团\"]}";
 
         private static readonly JsonSerializerOptions _json_options = new JsonSerializerOptions
