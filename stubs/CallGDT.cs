@@ -1,4 +1,4 @@
-// Stand-in for the game's bridge to the Tencent GDT (广点通) Android ad SDK, which is not part of
+// Stand-in for the game's bridge to the Android ad SDK, which is not part of
 // this tree. Loading makes an ad ready at once, showing an ad completes at once and calls back with
 // its type, and the banner is an empty object that is shown and hidden (so the screen tells whether
 // it is up). No ad is fetched or shown.
