@@ -335,6 +335,11 @@ public class HandleControl : MonoBehaviour {
         HidePanel();
         ActiveControl.Show(OnPanelClose);
     }
+    public void OnActive1Click()
+    {
+        HidePanel();
+        Active1Control.Show(OnPanelClose);
+    }
     public void OnForumClick()
     {
         Application.OpenURL(InfoControl.Instance.ForumUrl);

@@ -572,7 +572,7 @@ public class HdetailControl : MonoBehaviour
             {
                 first = true;
                 KindDrop.value = 0;
-                KindDrop.captionText.text = data.text;
+                KindDrop.captionText.text = kind.name;
                 KindDrop.onValueChanged.Invoke(0);
             }
         }
@@ -639,7 +639,7 @@ public class HdetailControl : MonoBehaviour
             return;
         }
 
-        StageManager.Instance.SchoolInfo.HardwareInfo.UpgradeHardwares(conf.kind, conf.level);
+        StageManager.Instance.SchoolInfo.HardwareInfo.UpgradeHardwares(conf.kind, conf.level, count);
         UpgradePanel.SetActive(false);
         LeftList.LoadData(delegate (ref int index, ref float height) { ShowLeftData(ref index, ref height); });
     }

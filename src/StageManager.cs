@@ -112,6 +112,7 @@ public class StageManager : MonoBehaviour {
         _school_info.OnLevelChange += OnShcoolLevelChange;
         _school_info.OnPrestigeChange += OnSchoolPrestigeChange;
         _school_info.TeacherInfo.OnEmployStop += OnEmployStop;
+        _school_info.PolicyInfo.OnPolicyStop += OnPolicyStop;
         _school_info.TeacherInfo.OnTeacherPrompt += OnTeacherPrompt;
         _school_info.TeacherInfo.OnCountChange += OnTeacherCountChange;
         _school_info.StudentInfo.OnCountChange += OnStudentCountChange;
@@ -293,6 +294,10 @@ public class StageManager : MonoBehaviour {
     //募集止イベント
     private void OnEmployStop(int value){
         _event_producer.StopEmploy(value);
+    }
+    //政策終了イベント
+    private void OnPolicyStop(int value){
+        _school_info.PolicyInfo.DelPolicy(value);
     }
     
     //セーブ保存

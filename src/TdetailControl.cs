@@ -323,6 +323,7 @@ public class TdetailControl : MonoBehaviour {
         si.ChgTeacherFeel(conf.fire_feel);
         si.TeacherInfo.RemoveTeacher(conf.level, subject);
 
+        ShowRightItem(0, subject, null, ref height);
         ShowRightItem(index, subject, conf, ref height);
     }
 

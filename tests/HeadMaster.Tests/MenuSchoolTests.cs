@@ -206,6 +206,10 @@ namespace HeadMaster.Tests
             Assert.Equal("实行", _game.Text("PolicyItem(Clone)/Child2/Child0"));
             _game.Run("call PolicyControl.OnCloseClick");
             _game.Run("call HandleControl.OnMenuClick");
+            // 期满的政策和手动取消的一样，换回默认政策
+            School.PolicyInfo.SetPolicy(4, 2);
+            Assert.True(_game.Until(() => !School.PolicyInfo.HasExist(4), 20, 1));
+            Assert.True(School.PolicyInfo.HasExist(3));
 
             Build();
             _game.Run("call HandleControl.OnMenuClick");

@@ -237,6 +237,26 @@ namespace HeadMaster.Tests
             game.Run("call HdetailControl.OnAllRenewClick");
             Assert.Contains("AgingText \"0\"", game.Run("click PromptPanel/RightButton"));
             Assert.Equal(0, School.Money);
+
+            // two plain gardens built; a batch of one upgrades one, and reopened the panel shows the first kind again
+            School.HardwareInfo.BuildHardware(6, 1);
+            School.HardwareInfo.BuildHardware(6, 1);
+            School.IncreaseMoney(1000000);
+            game.Run("call HdetailControl.OnCloseClick");
+            game.Run("call HandleControl.OnMenuClick");
+            GameControl.Instance.SetSpeed(10);
+            Assert.True(game.Until(() => School.HardwareInfo.GetHardHareCount(6, 1, HardwareState.Normal) == 2, 200, 1));
+            Open(game, "Hardware", "Hdetail");
+            game.Run("call HdetailControl.OnBatchUpgradeClick");
+            game.Run("pick KindDrop 5");
+            Assert.Contains("UpgradePanel/CountText \"2\"", game.Look());
+            game.Run("type CountInput 1");
+            game.Run("click UpgradePanel/ConfirmButton");
+            Assert.Equal(1, School.HardwareInfo.GetHardHareCount(6, 1, HardwareState.Upgrade));
+            Assert.Equal(1, School.HardwareInfo.GetHardHareCount(6, 1, HardwareState.Normal));
+            string reopened = game.Run("call HdetailControl.OnBatchUpgradeClick");
+            Assert.Contains("KindDrop/captionText \"教学楼\"", reopened);
+            Assert.Contains("UpgradePanel/CountText \"1\"", reopened);
         }
 
         [Fact]

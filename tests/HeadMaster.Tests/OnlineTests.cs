@@ -249,8 +249,9 @@ namespace HeadMaster.Tests
         {
             Game game = new Game();
             game.NewSchool("实验中学");
-            // nothing in the game opens this screen (HandleControl only holds it); opened as a scene button would
-            StageManager.Instance.GetComponent<HandleControl>().Active1Control.Show(null);
+            game.Run("call HandleControl.OnMenuClick");
+            game.Run("call HandleControl.OnSystemClick");
+            game.Run("call HandleControl.OnActive1Click");
             Assert.Contains("Active1Control/ShadePanel [shown]", game.Run("call Active1Control.OnAdvertClick"));
             Assert.Contains("Active1Control/PromptText \"" + Prompt("PayError3") + "\"", game.Run("call Active1Control.OnShadeClick"));
             game.Run("call Active1Control.OnSpRestoreClick");
@@ -259,6 +260,7 @@ namespace HeadMaster.Tests
             Assert.Contains("Active1Control/SpeedPanel [shown]", look);
             Assert.Contains("AdsControl/Banner [shown]", look);
             Assert.False(PayControl.Instance.IsPay(PayType.Advert) || PayControl.Instance.IsPay(PayType.Speed));
+            Assert.Contains("+ GameControl/StagePanel/SystemPanel [shown]", game.Run("call Active1Control.OnCloseClick"));
         }
 
         [Fact]

@@ -346,16 +346,17 @@ namespace HeadMaster.Data {
         /// <summary>
         /// 升级指定等级的硬件
         /// </summary>
-        public bool UpgradeHardwares(int kind, int level) {
+        public bool UpgradeHardwares(int kind, int level, int count) {
             if(!_hardware_dict.ContainsKey(kind)) {
                 return false;
             }
             // Returns true even when nothing matched, and throws if the level is not in config.
             int days = ConfManager.Instance.HardwareKinds[kind].HardwareLevels[level].upgrade_day;
             foreach(HardwareData data in _hardware_dict[kind].Values) {
-                if(level == data.Level && data.State == HardwareState.Normal) {
+                if(count > 0 && level == data.Level && data.State == HardwareState.Normal) {
                     data.State = HardwareState.Upgrade;
                     data.Days = days;
+                    count--;
                 }
             }
             return true;
