@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the player loop (messages, frames, coroutines, Invoke), Time and Application.
+// Stand-in for the Unity engine: the player loop (messages, frames, coroutines), Time and Application.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         private static readonly List<GameObject> _roots = new List<GameObject>();
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
-        private static readonly List<KeyValuePair<float, Action>> _invokes = new List<KeyValuePair<float, Action>>();
         private static float _time;
         private static int _frame;
 
@@ -25,7 +24,7 @@ namespace UnityEngine
             get { return _roots.AsReadOnly(); }
         }
 
-        // One frame: Start and Update of the active behaviours, due Invokes, then coroutines
+        // One frame: Start and Update of the active behaviours, then coroutines
         // (a finished web request lets the coroutine that waits for it go on).
         public static void Step(float deltaTime)
         {
@@ -48,14 +47,6 @@ namespace UnityEngine
                     Send(mb, "Update");
                 }
             }
-            foreach (KeyValuePair<float, Action> i in _invokes.ToArray())
-            {
-                if (i.Key <= _time)
-                {
-                    _invokes.Remove(i);
-                    Run(i.Value);
-                }
-            }
             foreach (Coroutine co in _coroutines.ToArray())
             {
                 if (!co.Done && co.Owner.gameObject.activeInHierarchy && Ready(co))
@@ -71,7 +62,6 @@ namespace UnityEngine
         {
             _roots.Clear();
             _coroutines.Clear();
-            _invokes.Clear();
             _time = 0;
             _frame = 0;
             Time.deltaTime = 0;
@@ -197,11 +187,6 @@ namespace UnityEngine
             {
                 Debug.LogError(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
             }
-        }
-
-        internal static void Invoke(MonoBehaviour mb, string methodName, float time)
-        {
-            _invokes.Add(new KeyValuePair<float, Action>(_time + time, () => Send(mb, methodName)));
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)

@@ -97,21 +97,12 @@ namespace UnityEngine
                 routine.Done = true;
             }
         }
-
-        public void Invoke(string methodName, float time)
-        {
-            Host.Invoke(this, methodName, time);
-        }
     }
 
     public class GameObject : Object
     {
         private readonly List<Component> _components = new List<Component>();
         private bool _active = true;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name) : this(name, null)
         {

@@ -48,6 +48,13 @@ namespace HeadMaster.Tests
 				Assert.True(conf.SchoolParams.ContainsKey(key), key);
 			}
 
+			// 缺了的键、占位符多于调用处参数的文本
+			var wrong = new List<string>();
+			void Format(string key, Func<string> text, params object[] args)
+			{
+				try { string.Format(text(), args); }
+				catch (Exception) { wrong.Add(key); }
+			}
 			// 键 = 调用处 string.Format 提供的参数个数 (0 = 原样显示或只读声音)
 			var popups = new Dictionary<string, int> {
 				{"ActiveAsk", 0}, {"ActiveHold", 0}, {"EnrollStart", 0}, {"EnrollWork", 3}, {"EnrollStop", 6}, {"Examine", 0},
@@ -63,7 +70,7 @@ namespace HeadMaster.Tests
 				{"TrainEmployStart", 0}, {"TrainEmployWork", 7}, {"TrainEmployStop", 0} };
 			foreach (var pair in popups)
 			{
-				string.Format(conf.PopupMsgs[pair.Key].content, new object[pair.Value]);
+				Format(pair.Key, () => conf.PopupMsgs[pair.Key].content, new object[pair.Value]);
 			}
 			var prompts = new Dictionary<string, int> {
 				{"BudgetBad", 2}, {"BudgetGood", 3}, {"DisableSponsor", 0}, {"HardwareWarn1", 1}, {"HardwareWarn2", 0},
@@ -72,19 +79,20 @@ namespace HeadMaster.Tests
 				{"TeachGrowLess", 1}, {"TeacherWarn", 1} };
 			foreach (var pair in prompts)
 			{
-				string.Format(conf.PromptKeys[pair.Key], new object[pair.Value]);
+				Format(pair.Key, () => conf.PromptKeys[pair.Key], new object[pair.Value]);
 			}
 			var infos = new Dictionary<string, int> {
 				{"HardwareAllRenew", 1}, {"HardwareDestroy", 3}, {"HardwareLess", 1}, {"HardwareRenew", 4}, {"HardwareUp", 4},
 				{"LevelLimit", 1}, {"TeachLimit", 0}, {"TeacherFire", 4}, {"TeacherLess1", 1}, {"TeacherLess2", 2} };
 			foreach (var pair in infos)
 			{
-				string.Format(conf.PromptInfos[pair.Key].content, new object[pair.Value]);
+				Format(pair.Key, () => conf.PromptInfos[pair.Key].content, new object[pair.Value]);
 			}
 			// 数据里引用的确认框键
 			foreach (SchoolPolicy p in conf.SchoolPolicy2s.Values) Assert.True(conf.PromptInfos.ContainsKey(p.prompt), p.prompt);
-			foreach (SchoolCorpor c in conf.SchoolCorpors.Values) string.Format(conf.PromptInfos[c.prompt].content, c.name, c.desc);
-			foreach (EmployItem e in conf.EmployItems.Values) string.Format(conf.PromptInfos[e.prompt].content, e.cost);
+			foreach (SchoolCorpor c in conf.SchoolCorpors.Values) Format(c.prompt, () => conf.PromptInfos[c.prompt].content, c.name, c.desc);
+			foreach (EmployItem e in conf.EmployItems.Values) Format(e.prompt, () => conf.PromptInfos[e.prompt].content, e.cost);
+			Assert.Empty(wrong);
 		}
 
 		[Fact]

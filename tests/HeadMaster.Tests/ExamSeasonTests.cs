@@ -184,6 +184,8 @@ namespace HeadMaster.Tests
             g.Run("click PopupPanel/RightButton");
             Assert.True(School.Money < money);
             Assert.False(School.CanLoan());
+            // 贷款随月度开支按月还
+            Assert.Equal(200000 - School.MonthLoan, School.RestLoan);
 
             // No money and a loan running: seeking funds is not possible, closing shows the end
             Await(g, 1, 5, 24, "开支提醒");
@@ -221,9 +223,14 @@ namespace HeadMaster.Tests
         {
             Game g = Start();
             School.IncreaseRepute(200);
+            // 跨过一档只通知一次，再算一次名望也不再通知
+            School.CalcPrestige();
             Assert.Equal(2, School.Level);
             Assert.Equal("市教育局通知：实验中学办学成绩显著，升级为县重点高中！", Await(g, 0, 0, 0, "学校升级"));
             g.Run("click PopupPanel/MiddleButton");
+            // 排着的弹窗相隔 PopupInter（0.5 秒）出来
+            g.Run("wait 0.6");
+            Assert.NotEqual("学校升级", g.Title());
             School.IncreaseRepute(-200);
             Assert.Equal("市教育局通知：实验中学的综合名望下降，由县重点高中降为普通高中。", Await(g, 0, 0, 0, "学校降级"));
         }

@@ -264,15 +264,21 @@ namespace HeadMaster.Tests
         [Fact]
         public void AppCheckAtStartDoesNotBlockTheGame()
         {
-            Game game = new Game();
-            // the check's own request fails here; a reply naming packages goes to the package check
-            Thread.Sleep(300);
-            game.Run("wait 0.1");
-            AppControl.Instance.AppendExpected("com.example.market");
-            AppControl.Instance.AppendUnwanted("com.example.tool");
-            AppControl.Instance.AppendCompleted();
-            Assert.False(UnityEngine.GameObject.Find("Canvas").transform.Find("HykbPanel").gameObject.activeSelf);
-            Assert.Contains("SaveControl", game.Run("call StartManager.OnStartClick"));
+            // the check's own request fails here (its error is logged); the check completes with no packages to look up
+            StringWriter log = new StringWriter();
+            TextWriter old = Console.Error;
+            Console.SetError(log);
+            try
+            {
+                Game game = new Game();
+                Until(() => log.ToString().Contains("Error: "));
+                Assert.False(UnityEngine.GameObject.Find("Canvas").transform.Find("HykbPanel").gameObject.activeSelf);
+                Assert.Contains("SaveControl", game.Run("call StartManager.OnStartClick"));
+            }
+            finally
+            {
+                Console.SetError(old);
+            }
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using HeadMaster.Conf;
@@ -200,6 +201,9 @@ namespace HeadMaster.Tests
             int rank = Rank(1);
             _game.Run("click PopupPanel/MiddleButton");
             Assert.True(Rank(1) > rank);
+            // 每升一人用掉一份 up_limit：剩下的不够再升一人
+            Assert.All(ConfManager.Instance.StudentLevels.Values.Where(l => l.up_next >= 0 && l.up_limit > 0),
+                l => Assert.True(School.StudentInfo.GetGradeInfo(1).GetTotalStudy(l.level) < l.up_limit, l.name));
 
             _game.Date(2, 1, 19);
             Assert.True(Until("寒假"));
@@ -239,12 +243,17 @@ namespace HeadMaster.Tests
             int teachers = School.TeacherInfo.TotalCount;
             Assert.True(Until("教师退休"));
             Assert.Contains(teachers + "名", _game.Content());
+            // 第一条推荐：第一个有推荐等级的等级，按科目补上同样人数
+            TeacherLevel first = ConfManager.Instance.TeacherLevels.Values.First(l => School.TeacherInfo.RetireLCount(l.level) > 0
+                && ConfManager.Instance.TeacherLevels.ContainsKey(l.recom_level));
+            School.TeacherInfo.RetireLCount(first.level, out Dictionary<int, int> subs);
             _game.Run("click PopupPanel/MiddleButton");
             Assert.Equal(0, School.TeacherInfo.TotalCount);
             Assert.True(Until("招聘推荐"));
             _game.Run("click PopupPanel/RightButton");
             int hired = School.TeacherInfo.TotalCount;
-            Assert.True(hired > 0);
+            Assert.Equal(subs.Values.Sum(), hired);
+            Assert.All(subs, s => Assert.Equal(s.Value, School.TeacherInfo.SubjectCount(s.Key)));
             Assert.True(Until("招聘推荐"));
             _game.Run("click PopupPanel/LeftButton");
             Assert.Equal(hired, School.TeacherInfo.TotalCount);

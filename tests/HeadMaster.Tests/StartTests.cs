@@ -273,6 +273,12 @@ namespace HeadMaster.Tests
             _game.Run("wait 0.55");
             Assert.Equal((9, 1), (time.CurrentMonth, time.CurrentDay));
             Assert.Equal(8, GameControl.Instance.DataManager.GetAuto().Month);
+
+            // 12月31日之后是下一年的1月1日
+            _game.Settle();
+            time.Init(1, 12, 31);
+            _game.Run("wait 0.55");
+            Assert.Equal((2, 1, 1), (time.CurrentYear, time.CurrentMonth, time.CurrentDay));
         }
 
         [Fact]

@@ -21,8 +21,6 @@ namespace HeadMaster.Data
 		private float _enroll_ratio;
 		// 招生时的学校等级
 		private int _school_level;
-		// 转学处理次数
-		private int _transfer_times;
 		// 层次 -> 人数
 		private Dictionary<int, int> _students;
 
@@ -40,7 +38,6 @@ namespace HeadMaster.Data
 		public int EnrollCharge { get { return _enroll_charge; } }
 		public float EnrollRatio { get { return _enroll_ratio; } }
 		public int SchoolLevel { get { return _school_level; } }
-		public int TransferTimes { get { return _transfer_times; } }
 		public Dictionary<int, int> Students { get { return _students; } }
 
 		// 开始招生
@@ -55,7 +52,6 @@ namespace HeadMaster.Data
 			_enroll_count = 0;
 			_enroll_times = 0;
 			_enroll_fee = 0;
-			_transfer_times = 0;
 			_students.Clear();
 		}
 
@@ -82,10 +78,9 @@ namespace HeadMaster.Data
 			_enroll_state = false;
 		}
 
-		// 转学状态调整
+		// 转学状态调整（转学处理不留统计）
 		public void TransferStat()
 		{
-			_transfer_times++;
 		}
 
 		private void Reset()
@@ -99,7 +94,6 @@ namespace HeadMaster.Data
 			_enroll_charge = 0;
 			_enroll_ratio = 0;
 			_school_level = 0;
-			_transfer_times = 0;
 			_students.Clear();
 		}
 
@@ -122,7 +116,6 @@ namespace HeadMaster.Data
 			_enroll_charge = !table.ContainsKey("charge") ? _enroll_charge : int.Parse(table["charge"].ToString());
 			_enroll_ratio = !table.ContainsKey("ratio") ? _enroll_ratio : float.Parse(table["ratio"].ToString());
 			_school_level = !table.ContainsKey("level") ? _school_level : int.Parse(table["level"].ToString());
-			_transfer_times = !table.ContainsKey("transfer") ? _transfer_times : int.Parse(table["transfer"].ToString());
 			if (table.ContainsKey("students"))
 				HashCodeTool.Decode(table["students"] as Hashtable, _students);
 		}
@@ -140,7 +133,6 @@ namespace HeadMaster.Data
 			// A plan over an expected 0 gives Infinity, which JSON numbers cannot hold.
 			table["ratio"] = _enroll_ratio.ToString();
 			table["level"] = _school_level;
-			table["transfer"] = _transfer_times;
 			table["students"] = HashCodeTool.Encode(_students);
 			return table;
 		}
