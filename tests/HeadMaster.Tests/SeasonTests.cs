@@ -186,8 +186,7 @@ namespace HeadMaster.Tests
             _game.Run("call HandleControl.OnEmployClick");
             _game.Run("click EmployItem(Clone)#3/Child2");
             _game.Run("call EmployControl.OnCloseClick");
-            Assert.True(Until("猎头招聘", 1));
-            Assert.Contains("结束", _game.Content());
+            Assert.True(_game.Until(() => _game.Content() == "猎头招聘结束了。", 3, 1));
         }
 
         [Fact]
