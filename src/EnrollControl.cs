@@ -190,10 +190,10 @@ public class EnrollControl : MonoBehaviour
             return;
         }
 
-        int plan_input      = int.Parse(PlanInput.text);
+        int plan_input;
         int actual_min      = ConfManager.Instance.SchoolParams["EnrollMin"];
-        // The plan must lie within [EnrollMin, actual], the same bounds shown in PlanPrompt.
-        if (plan_input < actual_min || plan_input > actual)
+        // The plan must be a number within [EnrollMin, actual], the same bounds shown in PlanPrompt.
+        if (!int.TryParse(PlanInput.text, out plan_input) || plan_input < actual_min || plan_input > actual)
         {
             PromptText.text = "计划招收人数不能超出限制哦！";
             PromptText.gameObject.SetActive(true);

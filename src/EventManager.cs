@@ -64,6 +64,7 @@ public class EventManager : IEventManager
                 EventHandler handler = GetEventHandler(_handle_event._name);
                 if(handler == null) {
                     UnityEngine.Debug.LogWarning("MsgManager:没有找到事件" + _handle_event._name + "对应处理函数");
+                    _handle_event = null;
                     continue;
                 }
                 _handle_flag = true;

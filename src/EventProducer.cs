@@ -164,7 +164,7 @@ public class EventProducer : IEventProducer {
         // Stopping only affects the trigger when it is registered; the state saves under Pack and
         // reloads in Init.
         EmployItem config = ConfManager.Instance.EmployItems[id];
-        if (config != null && _trigger_dict.ContainsKey(config.trigger))
+        if (config != null && config.trigger != null && _trigger_dict.ContainsKey(config.trigger))
         {
             _trigger_dict[config.trigger].Stop();
         }

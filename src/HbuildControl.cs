@@ -151,6 +151,7 @@ public class HbuildControl : MonoBehaviour {
             OnBuildConfirm(conf);
         });
 
+        CPromptText.gameObject.SetActive(false);
         CreatePanel.SetActive(true);
     }
 
@@ -191,6 +192,7 @@ public class HbuildControl : MonoBehaviour {
         EConfirmButton.onClick.RemoveAllListeners();
         EConfirmButton.onClick.AddListener(OnExpandConfirm);
 
+        EPromptText.gameObject.SetActive(false);
         ExpendPanel.SetActive(true);
     }
 
@@ -227,14 +229,14 @@ public class HbuildControl : MonoBehaviour {
         int rest_area = int.Parse(RestAreaText.text);
         // Area is checked before money, so a build that doesn't fit is never charged. For example,
         // 4 units of area 30 need at least 120 remaining.
-        if (rest_area < conf.area * build_count) {
+        if (rest_area < (long)conf.area * build_count) {
             ShowCPrompt("学校面积不够！");
             return;
         }
 
         SchoolInfo school_info = StageManager.Instance.SchoolInfo;
         // The whole batch is charged at once. Buildings are added only after the charge succeeds.
-        if (!school_info.DecreaseMoney(level_conf.build_cost * build_count)) {
+        if (!school_info.DecreaseMoney((long)level_conf.build_cost * build_count)) {
             ShowCPrompt("建造费用不足！");
             return;
         }
@@ -263,7 +265,7 @@ public class HbuildControl : MonoBehaviour {
         }
 
         if(cost < 0) {
-            ShowCPrompt("数据错误！");
+            ShowEPrompt("数据错误！");
             return;
         }
 

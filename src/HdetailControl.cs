@@ -580,6 +580,7 @@ public class HdetailControl : MonoBehaviour
         CancelButton.onClick.AddListener(delegate () { OnCancelClick(); });
         ConfirmButton.onClick.RemoveAllListeners();
         ConfirmButton.onClick.AddListener(delegate () { OnBatchUpgradeConfirm(); });
+        PromptText.gameObject.SetActive(false);
         UpgradePanel.SetActive(true);
     }
 

@@ -83,6 +83,10 @@ public class ImageControl : MonoBehaviour {
     {
         float start_a       = 0.4f;
         Color color         = new Color(1, 1, 1, start_a);
+        if (ShowSprites.Length == 0)
+        {
+            yield break;
+        }
         while (true)
         {
             for (int i = 0; i < ShowSprites.Length; i++)

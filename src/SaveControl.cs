@@ -254,7 +254,7 @@ public class SaveControl : MonoBehaviour
 		if (flag) {
 			this.OnCloseClick();
 			GameControl.Instance.DataManager.Del(ident);
-			this.OnCreateClick(ident);
+			GameControl.Instance.Create(ident);
 			this.NextPanel.SetActive(false);
 		}
 		else {

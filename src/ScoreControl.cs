@@ -58,8 +58,8 @@ public class ScoreControl : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Selects the first visible tab by invoking its click. At least one grade must have data, or
-	/// field2 stays null.
+	/// Selects the first visible tab by invoking its click. With no grade data no tab is shown or
+	/// selected.
 	/// </summary>
 	void ShowUpData()
 	{
@@ -74,7 +74,9 @@ public class ScoreControl : MonoBehaviour
 				}
 			}
 		}
-		field2.GetComponent<Button>().onClick.Invoke();
+		if (field2 != null) {
+			field2.GetComponent<Button>().onClick.Invoke();
+		}
 	}
 
 	void ShowLeftData(int grade, bool is_htest, ref int index, ref float height)

@@ -132,13 +132,14 @@ public class ShowControl : MonoBehaviour
 
 	/// <summary>
 	/// Cycles the configured list from _prompt_index, wrapping to 0, and skips entries whose show
-	/// is 0. If none are shown, the loop still ends after one pass because the index wraps to 0,
-	/// and the last entry checked is returned even with show 0.
+	/// is 0. If none are shown, the loop ends after one pass over the list, and the last entry
+	/// checked is returned even with show 0.
 	/// </summary>
 	private PromptMsg GetPromptConf()
 	{
 		PromptMsg result = null;
-		while (_prompt_index < ConfManager.Instance.PromptMsgs.Count)
+		int checked_count = 0;
+		while (_prompt_index < ConfManager.Instance.PromptMsgs.Count && checked_count++ < ConfManager.Instance.PromptMsgs.Count)
 		{
 			result = ConfManager.Instance.PromptMsgs[_prompt_index];
 			_prompt_index++;

@@ -59,7 +59,9 @@ public class SpreadControl : MonoBehaviour {
 	}
 	
 	public void OnConfirmClick() {
-		if (string.Empty == UseInput.text) {
+		long money;
+		// Empty, not a number or not above zero: nothing to spend.
+		if (!long.TryParse(UseInput.text, out money) || money <= 0) {
 			PromptText.text = "请先输入金额！";
 			PromptText.gameObject.SetActive(true);
 			return;
@@ -67,7 +69,6 @@ public class SpreadControl : MonoBehaviour {
 		
 		var school = StageManager.Instance.SchoolInfo;
 
-		long money = long.Parse(UseInput.text);
 		int repute = school.Repute;
 
 		// Input is counted in units of 10000; entering 5 spends 50000.

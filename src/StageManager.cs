@@ -347,7 +347,7 @@ public class StageManager : MonoBehaviour {
         //校庭計算
         int area_init = ConfManager.Instance.SchoolParams["AreaInit"];
         if(area_init > _school_info.Area){
-            _school_info.IncreaseArea(area_init);
+            _school_info.IncreaseArea(area_init - _school_info.Area);
         }
 
         //フロント更新

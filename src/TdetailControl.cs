@@ -355,6 +355,7 @@ public class TdetailControl : MonoBehaviour {
             OnBatchUpgradeConfirm(index, subject, conf);
         });
 
+        PromptText.gameObject.SetActive(false);
         UpgradePanel.SetActive(true);
     }
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using HeadMaster.Conf;
 using HeadMaster.Data;
 using Xunit;
 
@@ -146,6 +147,10 @@ namespace HeadMaster.Tests
             Assert.Equal("学校发生了一件值得骄傲的事：校园歌手大赛夺冠！", Await(g, 1, 11, 14, "校园故事"));
             g.Run("click PopupPanel/MiddleButton");
             Assert.True(School.StudentInfo.StoryData.IsExist(1));
+            // 故事的冷却在 StoryCDMin 到 StoryCDMax 天之间随机
+            int[] cds = Enumerable.Range(0, 20).Select(i => { School.StudentInfo.StoryHandle(); return (int)School.StudentInfo.Pack()["story_cd"]; }).ToArray();
+            var cd_params = ConfManager.Instance.SchoolParams;
+            Assert.True(cds.Distinct().Count() > 1 && cds.All(cd => cd >= cd_params["StoryCDMin"] && cd <= cd_params["StoryCDMax"]));
 
             School.StudentInfo.AddSkill((int)StudentSkill.Sport, 10);
             Assert.Equal("学校学生获得了“体育之星”称号！", Await(g, 1, 12, 14, "荣誉称号"));
@@ -206,6 +211,12 @@ namespace HeadMaster.Tests
         public void ExamShowsScoresAndBonusIsPaid()
         {
             Game g = Start();
+            // 还没有年级的学校，考试的成绩面板也能打开
+            Await(g, 1, 11, 9, "期中考试");
+            string opened = g.Run("click PopupPanel/MiddleButton");
+            Assert.Contains("ScorePanel {ScoreControl}", opened);
+            Assert.DoesNotContain("error:", opened);
+            g.Run("call ScoreControl.OnCloseClick");
             School.StudentInfo.AppendStudent(0, 2, StudentSkill.None, 20);
             School.StudentInfo.EnterNewYear();
             Assert.Equal("1-2学年第一学期期末考试结束了，成绩已经公布。", Await(g, 2, 1, 11, "期末考试"));

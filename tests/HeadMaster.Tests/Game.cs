@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Play;
 using UnityEngine;
 using Xunit;
@@ -55,6 +56,14 @@ namespace HeadMaster.Tests
             {
                 Run("call GuideControl.OnButtonClick");
             }
+        }
+
+        /// <summary>
+        /// Runs a command on another thread: whether it ends within a minute (a frame that loops forever never does).
+        /// </summary>
+        public bool Ends(string line)
+        {
+            return Task.Run(() => Run(line)).Wait(TimeSpan.FromMinutes(1));
         }
 
         public bool Shows(string text)

@@ -145,6 +145,9 @@ namespace HeadMaster.Tests
             _game.Run("type UseInput 11");
             _game.Run("call SpreadControl.OnConfirmClick");
             Assert.Equal("金额超过最大限制！", _game.Text("SpreadControl/PromptText"));
+            _game.Run("type UseInput -5");
+            _game.Run("call SpreadControl.OnConfirmClick");
+            Assert.Equal("请先输入金额！", _game.Text("SpreadControl/PromptText"));
             Assert.Equal(0, School.Repute);
             _game.Run("type UseInput 5");
             _game.Run("call SpreadControl.OnConfirmClick");

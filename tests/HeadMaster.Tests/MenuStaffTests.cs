@@ -283,6 +283,10 @@ namespace HeadMaster.Tests
             game.Run("click HbuildItem(Clone)#4/Child3");
             game.Run("type CCountInput " + (rest / lab.area + 1));
             Assert.Contains("学校面积不够！", game.Run("click CConfirmButton"));
+            long before = School.Money;
+            game.Run("type CCountInput " + (int.MaxValue / lab.area + 1));
+            game.Run("click CConfirmButton");
+            Assert.Equal(before, School.Money);
             game.Run("type CCountInput 2");
             long money = School.Money;
             string built = game.Run("click CConfirmButton");

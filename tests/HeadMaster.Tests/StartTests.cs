@@ -144,7 +144,9 @@ namespace HeadMaster.Tests
             _game.Run("click Slot2/CreateButton");
             Assert.True(_game.Shows("NameInput [input] \"\""));
             _game.Run("type NameInput 实验中学");
-            _game.Run("call CreateManager.OnConfirmClick");
+            // 没有配图片时，图片跑马灯不会卡住画面
+            GameControl.Instance.StagePanel.GetComponent<ImageControl>().ShowSprites = new Sprite[0];
+            Assert.True(_game.Ends("call CreateManager.OnConfirmClick"));
             Assert.Equal("实验中学", StageManager.Instance.SchoolInfo.Name);
             Assert.Equal("实验中学", Header("NameText"));
             Assert.Equal(2, GameControl.Instance.DataManager.GetIdent());
@@ -210,6 +212,11 @@ namespace HeadMaster.Tests
             for (int i = 0; i < 100 && Header("PromptObj") == shown; i++)
                 _game.Run("wait 0.1");
             Assert.Equal("校长请注意", Header("PromptObj"));
+
+            // 配置的消息都不显示时，滚动也不会卡住
+            foreach (PromptMsg msg in ConfManager.Instance.PromptMsgs)
+                msg.show = 0;
+            Assert.True(_game.Ends("wait 30"));
         }
 
         [Fact]

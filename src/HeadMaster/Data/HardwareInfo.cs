@@ -177,7 +177,10 @@ namespace HeadMaster.Data {
         /// 是否有指定类型的老化硬件
         /// </summary>
         public bool HaveAging(int kind) {
-            // Throws KeyNotFoundException when no facility of this kind has ever been added.
+            // A kind that has never been built has no entry and so no aging facility.
+            if (!_hardware_dict.ContainsKey(kind)) {
+                return false;
+            }
             foreach(HardwareData data in _hardware_dict[kind].Values) {
                 if(data.State == HardwareState.Aging) {
                     return true;

@@ -96,7 +96,7 @@ namespace HeadMaster.Data {
 		//处理故事cd
 		public void StoryHandle() {
 			_story_cd = ConfManager.Instance.Random(
-				ConfManager.Instance.SchoolParams["StoryCDMin"], ConfManager.Instance.SchoolParams["StoryCDMin"] + 1);
+				ConfManager.Instance.SchoolParams["StoryCDMin"], ConfManager.Instance.SchoolParams["StoryCDMax"] + 1);
 		}
 
 		//获取学校学习的技能点

@@ -60,8 +60,8 @@ namespace HeadMaster.Event
                 acount = info_dict[alevel];
             }
             _popup_control.SetTitle(_popup_msg.title);
-            // grade is stored from 0, so it is shown plus one. Grade 0 appears as 1 here, while
-            // the second transfer-in shows the raw value.
+            // The first term's transfer comes before the classes move up, so a class is shown as the
+            // grade it enters: class 0 appears as 1. The second term's come after, and show it as is.
             _popup_control.SetContent(string.Format(_popup_msg.content,
                                                     count,
                                                     grade+1,
