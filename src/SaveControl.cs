@@ -252,9 +252,8 @@ public class SaveControl : MonoBehaviour
 	void OnNextConfirm(int ident, bool flag)
 	{
 		if (flag) {
-			this.OnCloseClick();
 			GameControl.Instance.DataManager.Del(ident);
-			GameControl.Instance.Create(ident);
+			this.OnCreateClick(ident);
 			this.NextPanel.SetActive(false);
 		}
 		else {
