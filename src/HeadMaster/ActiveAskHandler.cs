@@ -90,7 +90,7 @@ namespace HeadMaster
 
             protected void OnNHoldClick(int id)
             {
-                _school_info.ActivityInfo.SetActive(id, (int)ActiveState.STOP);
+                _school_info.ActivityInfo.SetActive(id, (int)ActivityHold.NHold);
                 Finish();
             }
 
@@ -111,7 +111,7 @@ namespace HeadMaster
                     _popup_control.SetPrompt(Conf.ConfManager.Instance.PromptKeys["MoneyLess"]);
                     return;
                 }
-                _school_info.ActivityInfo.SetActive(id, (int)ActiveState.START);
+                _school_info.ActivityInfo.SetActive(id, (int)ActivityHold.Hold);
                 Finish();
 
             }

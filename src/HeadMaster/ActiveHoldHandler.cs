@@ -16,7 +16,7 @@ namespace HeadMaster {
                 int id = !info._args.ContainsKey("id") ? 0 : int.Parse(info._args["id"].ToString());
                 Conf.SchoolActive conf = Conf.ConfManager.Instance.SchoolActives[id];
 
-                if (_school_info.ActivityInfo.GetActive(id) == (int)ActiveState.STOP) {
+                if (_school_info.ActivityInfo.GetActive(id) == (int)ActivityHold.NHold) {
                     NHoldHandle(conf);
                 } else {
                     HoldHandle(conf);
@@ -98,7 +98,7 @@ namespace HeadMaster {
 
             protected void OnNHoldClick(Conf.SchoolActive conf) {
                 _school_info.AddValue(conf.effect_type, conf.nhold_effect);
-                _school_info.ActivityInfo.SetActive(conf.id, (int)ActiveState.STOP);
+                _school_info.ActivityInfo.SetActive(conf.id, (int)ActivityHold.NHold);
                 Finish();
             }
 

@@ -91,16 +91,5 @@ namespace HeadMaster.Conf
         SkillGrow13R = 10313,
         SkillGrow14R = 10314,
         SkillGrow15R = 10315,
-        /// <summary>
-        /// 学生信息里的别名: 心情/政审成长取学生值, 学习与技能的基础值取各组的第0项.
-        /// </summary>
-        Emotn = StudentPress,
-        Qualt = StudentQualt,
-        Study209 = StudyTime9,
-        LearnStart1Base = SkillTime0,
-        Skill315 = SkillTime15,
-        EmotnClassMoraleFall = StudentPressR,
-        LearnStart0Base = StudyGrow0R,
-        LearnStart2Base = SkillGrow0R,
     }
 }

@@ -1,5 +1,3 @@
-global using ActiveState = HeadMaster.Data.ActivityHold;
-
 namespace HeadMaster.Data
 {
     /// <summary>
@@ -9,8 +7,6 @@ namespace HeadMaster.Data
     {
         Hold = -2,
         NHold = -1,
-        START = Hold,
-        STOP = NHold,
     }
 
 	/// <summary>

@@ -7,7 +7,7 @@ namespace HeadMaster.Data
 	// 活动与赞助信息
 	public class ActivityInfo : CommonInfo
 	{
-		// 活动ID -> 状态(ActiveState)或举办后的天数
+		// 活动ID -> 状态(ActivityHold)或举办后的天数
 		private Dictionary<int, int> _active_dict;
 		// 本月已获赞助
 		private bool _sponsor_flag;
@@ -27,7 +27,7 @@ namespace HeadMaster.Data
 		// 未询问过的活动视为不举办
 		public int GetActive(int id)
 		{
-			return _active_dict.ContainsKey(id) ? _active_dict[id] : (int)ActiveState.STOP;
+			return _active_dict.ContainsKey(id) ? _active_dict[id] : (int)ActivityHold.NHold;
 		}
 
 		public void SetActive(int id, int value)

@@ -12,13 +12,6 @@ namespace HeadMaster.Data
 	/// </summary>
 	public class GradeInfo : CommonInfo
 	{
-		// 高考状态常量
-		public static class HTest
-		{
-			// 未开始
-			public const HTestState Nodef = HTestState.None;
-		}
-
 		// 入学年份
 		private int _grade_index;
 		// 层次 -> 技能 -> 人数

@@ -500,10 +500,10 @@ namespace HeadMaster.Data {
 				if ((info.Key == 0) || (info.Value.HTestData.State != HTestState.Normal))
 					continue;
 				total = 0;
-				init_value = _school_info.GetEffect(info.Key, (int)EffectType.LearnStart0Base);
+				init_value = _school_info.GetEffect(info.Key, (int)EffectType.StudyGrow0R);
 				// Effects numbered above 200 add a paired effect stored at type + 10000 to the
 				// base before weighting. Lower effects use the base alone.
-				for (EffectType type = EffectType.StudyTime0; type <= EffectType.Study209; type++) {
+				for (EffectType type = EffectType.StudyTime0; type <= EffectType.StudyTime9; type++) {
 					if ((int)type > 200) {
 						total += (init_value + _school_info.GetEffect(info.Key, (int)type + 10000)) * _school_info.GetEffect(info.Key, (int)type) / 700;
 					} else {
@@ -522,9 +522,9 @@ namespace HeadMaster.Data {
 			foreach (var info in _cur_grade_dict) {
 				if ((info.Key == 0) || (info.Value.HTestData.State != HTestState.Normal))
 					continue;
-				base1 = _school_info.GetEffect(info.Key, (int)EffectType.LearnStart1Base);
-				base2 = _school_info.GetEffect(info.Key, (int)EffectType.LearnStart2Base);
-				for (EffectType type = EffectType.SkillTime1; type <= EffectType.Skill315; type++) {
+				base1 = _school_info.GetEffect(info.Key, (int)EffectType.SkillTime0);
+				base2 = _school_info.GetEffect(info.Key, (int)EffectType.SkillGrow0R);
+				for (EffectType type = EffectType.SkillTime1; type <= EffectType.SkillTime15; type++) {
 					index = (int)type % 100;
 					// The skill index is the last two digits of the effect type, so types must map
 					// onto the skill ids modulo 100.
@@ -536,7 +536,7 @@ namespace HeadMaster.Data {
 		//计算政审成绩成长
 		public void CalcQualtGrow() {
 			foreach (var info in _cur_grade_dict) {
-				float total = _school_info.GetEffect(info.Key, (int)EffectType.Qualt);
+				float total = _school_info.GetEffect(info.Key, (int)EffectType.StudentQualt);
 				// Grade 0 and grades whose exam is no longer Normal do not grow. The effect read
 				// above the skip has no side effect here.
 				if ((info.Key == 0) || (info.Value.HTestData.State != HTestState.Normal))
@@ -554,7 +554,7 @@ namespace HeadMaster.Data {
 				grade_conf = ConfManager.Instance.StudentGrades[info.Key];
 				// Example: an effect of 70 with a morale fall of 0 gives 10. With a press_point of
 				// 4, growth is (10 - 4) / 10 = 0.6.
-				init_value = _school_info.GetEffect(info.Key, (int)EffectType.Emotn) * (1 + _school_info.GetEffect(info.Key, (int)EffectType.EmotnClassMoraleFall) / 100) / 7;
+				init_value = _school_info.GetEffect(info.Key, (int)EffectType.StudentPress) * (1 + _school_info.GetEffect(info.Key, (int)EffectType.StudentPressR) / 100) / 7;
 				float total = (init_value - grade_conf.press_point) / 10;
 				info.Value.UpdEmotnPoint(total,true);
 			}

@@ -31,7 +31,7 @@ namespace HeadMaster.Event
             int scount, acount, s_count, a_count, stu_count;
             int first_count = 0;
             scount = acount = s_count = a_count = stu_count = 0;
-            // Grade keys are treated as one above the StudentGrades index, hence grade - 1.
+            // Grade keys are treated as one above the GradeType index, hence grade - 1.
             foreach (int grade in ConfManager.Instance.StudentGrades.Keys)
             {
                 count = CalcCharge(grade - 1, out charge_count, out scount, out acount);
@@ -40,7 +40,7 @@ namespace HeadMaster.Event
                 a_count += acount;
                 _total_charge += charge_count;
                 // first_count is the head count of Junior1, the entry grade.
-                if (grade - 1 == (int)StudentGrades.Junior1)
+                if (grade - 1 == (int)GradeType.Junior1)
                 {
                     first_count = count;
                 }
@@ -64,7 +64,7 @@ namespace HeadMaster.Event
                 CommonTool.ValueToCStr(_total_charge)));
             _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle, () =>
             {
-                Callback((int)StudentGrades.Junior1);
+                Callback((int)GradeType.Junior1);
             });
         }
 

@@ -26,7 +26,7 @@ namespace HeadMaster.Event
             // place; for example 100 + 200 + 50 = 350.
             int money = htest_bonus.tea_money + htest_bonus.stu_money;
             int stu_feel = htest_bonus.stu_feel;
-            if (_school_info.StudentInfo.GetGradeInfo((int)StudentGrades.High3, true).HTestData.First)
+            if (_school_info.StudentInfo.GetGradeInfo((int)GradeType.High3, true).HTestData.First)
             {
                 money += htest_bonus.fir_money;
                 stu_feel += htest_bonus.fir_feel;

@@ -32,7 +32,7 @@ namespace HeadMaster.Event
             StringBuilder sb = new StringBuilder();
             // Only universities with a positive admit count are listed; an empty result yields an
             // empty string.
-            Dictionary<int, int> univ_dict = _school_info.StudentInfo.GetGradeInfo((int)StudentGrades.High3, true).HTestData.UnivDict;
+            Dictionary<int, int> univ_dict = _school_info.StudentInfo.GetGradeInfo((int)GradeType.High3, true).HTestData.UnivDict;
             foreach (KeyValuePair<int, int> pair in univ_dict)
             {
                 if (pair.Value > 0)

@@ -31,7 +31,7 @@ namespace HeadMaster.Event
         {
             // Passing false lets a missing grade come back as null, hence the check; student
             // counts are refreshed either way.
-            GradeInfo grade_info = _school_info.StudentInfo.GetGradeInfo((int)StudentGrades.High3, false);
+            GradeInfo grade_info = _school_info.StudentInfo.GetGradeInfo((int)GradeType.High3, false);
             if (grade_info != null)
             {
                 grade_info.HighTestEnd();

@@ -26,7 +26,7 @@ namespace HeadMaster.Event
             HtestSpread htest_spread = ConfManager.Instance.HtestSpreads[_school_info.Level];
             // ScoreRank[0] is read with no check, so the High3 grade data must hold at least one
             // rank here.
-            int score = _school_info.StudentInfo.GetGradeInfo((int)StudentGrades.High3, true).HTestData.ScoreRank[0];
+            int score = _school_info.StudentInfo.GetGradeInfo((int)GradeType.High3, true).HTestData.ScoreRank[0];
 
             _popup_control.SetTitle(_popup_msg.title);
             _popup_control.SetContent(string.Format(_popup_msg.content, pre_year, next_year, score, CommonTool.ValueToCStr(htest_spread.first_money)));

@@ -25,7 +25,7 @@ namespace HeadMaster.Event
 
             int repute = htest_spread.admit_repute;
 
-            GradeInfo grade_info = _school_info.StudentInfo.GetGradeInfo((int)StudentGrades.High3, true);
+            GradeInfo grade_info = _school_info.StudentInfo.GetGradeInfo((int)GradeType.High3, true);
             // Each admits entry adds admit count times its weight, truncated per entry; for
             // example 3 admits at 2.5 add 7.
             foreach (KeyValuePair<int, float> pair in htest_spread.admits)

@@ -14,7 +14,7 @@ namespace HeadMaster.Event
 
         protected GradeInfo GetHigh3()
         {
-            return _school_info.StudentInfo.GetGradeInfo((int)StudentGrades.High3, false);
+            return _school_info.StudentInfo.GetGradeInfo((int)GradeType.High3, false);
         }
 
         protected void Raise(string name)

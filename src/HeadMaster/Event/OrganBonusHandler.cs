@@ -25,7 +25,7 @@ namespace HeadMaster.Event
             // long keeps the sum of per-admit amounts and the percentage step from overflowing int
             // before the cap.
             long money = organ_bonus.money;
-            GradeInfo grade_info= _school_info.StudentInfo.GetGradeInfo((int)StudentGrades.High3, true);
+            GradeInfo grade_info= _school_info.StudentInfo.GetGradeInfo((int)GradeType.High3, true);
             foreach (KeyValuePair<int, int> pair in organ_bonus.admits)
             {
                 money += grade_info.HTestData.GetAdmit(pair.Key) * pair.Value;

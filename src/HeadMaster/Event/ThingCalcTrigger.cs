@@ -158,10 +158,10 @@ namespace HeadMaster.Event
 					List<int> list = ConfManager.Instance.RandomGradeList();
 					GradeInfo grade_info;
 					// Grades are tried in random order. Missing grades, and grades whose HTest
-					// state is not Nodef, are skipped.
+					// state is not Normal, are skipped.
 					foreach (var grade in list) {
 						if ((grade_info = _school_info.StudentInfo.GetGradeInfo(grade, false)) != null) {
-							if (grade_info.HTestData.State == GradeInfo.HTest.Nodef) {
+							if (grade_info.HTestData.State == HTestState.Normal) {
 								if (RandStudentLv(grade_info, item_conf, out level, out tid)) {
 									int value = (int)_school_info.GetValue(item_conf.limit_type, grade, level);
 									foreach (ThingAppear app in apps) {
