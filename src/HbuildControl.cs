@@ -72,11 +72,11 @@ public class HbuildControl : MonoBehaviour {
 
     private void ShowItem(int index, HardwareKind conf, ref float height) {
         SchoolInfo school_info = StageManager.Instance.SchoolInfo;
-        int count = school_info.HardwareInfo.GetHardHareCount(conf.kind, true);
+        int count = school_info.HardwareInfo.GetHardwareCount(conf.kind, true);
         Transform child = ListControl.GetChild(index, "Prefab/HbuildItem");
         Text name_text = child.GetChild(0).GetComponent<Text>();
         Text count_text = child.GetChild(1).GetComponent<Text>();
-        Text captory_text = child.GetChild(2).GetComponent<Text>();
+        Text capacity_text = child.GetChild(2).GetComponent<Text>();
         Button build_button = child.GetChild(3).GetComponent<Button>();
 
         name_text.text = conf.name;
@@ -84,10 +84,10 @@ public class HbuildControl : MonoBehaviour {
         // A negative capacity is shown as a fixed label. Otherwise the total is per-unit capacity
         // times count, for example 40 × 3 = 120.
         if (conf.capacity < 0) {
-            captory_text.text = "不限";
+            capacity_text.text = "不限";
         }
         else {
-            captory_text.text = (conf.capacity * count).ToString();
+            capacity_text.text = (conf.capacity * count).ToString();
         }
 
         // List rows are reused, so old listeners are removed first. Without this, one click would
@@ -130,7 +130,7 @@ public class HbuildControl : MonoBehaviour {
         });
         foreach (HardwareLevel item in conf.HardwareLevels.Values) {
             Dropdown.OptionData data = new Dropdown.OptionData();
-            data.text = item.name; ;
+            data.text = item.name;
             CLevelDrop.options.Add(data);
 
             // The first level's caption and cost are set directly, because setting the value to an

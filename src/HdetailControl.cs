@@ -207,17 +207,17 @@ public class HdetailControl : MonoBehaviour
         HardwareKind kind_conf = ConfManager.Instance.HardwareKinds[data.Kind];
         Text tip = tr.GetChild(0).GetComponent<Text>();
         Text stateText = tr.GetChild(1).GetComponent<Text>();
-        Button btRenew = tr.GetChild(2).GetComponent<Button>();
+        Button btDestroy = tr.GetChild(2).GetComponent<Button>();
         Button btUpgrade = tr.GetChild(3).GetComponent<Button>();
         // Row title is the level name followed by the kind name.
         tip.text = kind_conf.HardwareLevels[data.Level].name + kind_conf.name;
-        // btRenew always acts as the demolish button. btUpgrade reads "升级" for normal facilities
+        // btDestroy always acts as the demolish button. btUpgrade reads "升级" for normal facilities
         // that can upgrade and "翻新" for ageing ones.
         switch(data.State)
         {
             case HardwareState.Normal:
                 stateText.gameObject.SetActive(false);
-                btRenew.gameObject.SetActive(true);
+                btDestroy.gameObject.SetActive(true);
                 btUpgrade.gameObject.SetActive(true);
                 if (data.CanUpgrade())
                 {
@@ -238,17 +238,17 @@ public class HdetailControl : MonoBehaviour
                     btUpgrade.enabled = false;
                     btUpgrade.transform.GetChild(0).gameObject.SetActive(false);
                 }
-                btRenew.enabled = true;
-                btRenew.transform.GetChild(0).gameObject.SetActive(true);
-                btRenew.onClick.RemoveAllListeners();
-                btRenew.onClick.AddListener(delegate ()
+                btDestroy.enabled = true;
+                btDestroy.transform.GetChild(0).gameObject.SetActive(true);
+                btDestroy.onClick.RemoveAllListeners();
+                btDestroy.onClick.AddListener(delegate ()
                 {
                     OnDestroyClick(tr, data.Kind, data.Ident);
                 });
                 break;
             case HardwareState.Aging:
                 stateText.gameObject.SetActive(false);
-                btRenew.gameObject.SetActive(true);
+                btDestroy.gameObject.SetActive(true);
                 btUpgrade.gameObject.SetActive(true);
                 btUpgrade.enabled = true;
                 btUpgrade.transform.GetChild(0).gameObject.SetActive(true);
@@ -257,10 +257,10 @@ public class HdetailControl : MonoBehaviour
                 btUpgrade.onClick.AddListener(delegate () {
                     OnRenewClick(index, data.Kind, data.Ident);
                 });
-                btRenew.enabled = true;
-                btRenew.transform.GetChild(0).gameObject.SetActive(true);
-                btRenew.onClick.RemoveAllListeners();
-                btRenew.onClick.AddListener(delegate ()
+                btDestroy.enabled = true;
+                btDestroy.transform.GetChild(0).gameObject.SetActive(true);
+                btDestroy.onClick.RemoveAllListeners();
+                btDestroy.onClick.AddListener(delegate ()
                 {
                     OnDestroyClick(tr, data.Kind, data.Ident);
                 });
@@ -269,19 +269,19 @@ public class HdetailControl : MonoBehaviour
             case HardwareState.Build:
                 stateText.gameObject.SetActive(true);
                 stateText.text = string.Format("建造中，剩余{0}天", data.Days);
-                btRenew.gameObject.SetActive(false);
+                btDestroy.gameObject.SetActive(false);
                 btUpgrade.gameObject.SetActive(false);
                 break;
             case HardwareState.Upgrade:
                 stateText.gameObject.SetActive(true);
                 stateText.text = string.Format("升级中，剩余{0}天", data.Days);
-                btRenew.gameObject.SetActive(false);
+                btDestroy.gameObject.SetActive(false);
                 btUpgrade.gameObject.SetActive(false);
                 break;
             case HardwareState.Renew:
                 stateText.gameObject.SetActive(true);
                 stateText.text = string.Format("翻新中，剩余{0}天", data.Days);
-                btRenew.gameObject.SetActive(false);
+                btDestroy.gameObject.SetActive(false);
                 btUpgrade.gameObject.SetActive(false);
                 break;
         }
@@ -372,7 +372,7 @@ public class HdetailControl : MonoBehaviour
         // Demolition is allowed if the kind isn't mandatory (must == 0) or more than one of it is
         // counted. For example, a mandatory kind with a single facility gets the HardwareLess
         // notice instead.
-        if (kind_conf.must == 0 || StageManager.Instance.SchoolInfo.HardwareInfo.GetHardHareCount(kind, false) > 1)
+        if (kind_conf.must == 0 || StageManager.Instance.SchoolInfo.HardwareInfo.GetHardwareCount(kind, false) > 1)
         {
             PromptInfo prompt = ConfManager.Instance.PromptInfos["HardwareDestroy"];
             PromptControl.SetTitle(prompt.title);
@@ -509,7 +509,7 @@ public class HdetailControl : MonoBehaviour
                     {
                         // Offers only levels with a next level (next_level > 0) and at least one
                         // facility in the Normal state.
-                        if (0 < level.next_level && info.GetHardHareCount(kind.kind, level.level, HardwareState.Normal) > 0)
+                        if (0 < level.next_level && info.GetHardwareCount(kind.kind, level.level, HardwareState.Normal) > 0)
                         {
                             data = new Dropdown.OptionData();
                             data.text = level.name;
@@ -550,7 +550,7 @@ public class HdetailControl : MonoBehaviour
                     {
                         if (LevelDrop.captionText.text == level.name)
                         {
-                            int count = info.GetHardHareCount(kind.kind, level.level, HardwareState.Normal);
+                            int count = info.GetHardwareCount(kind.kind, level.level, HardwareState.Normal);
                             CountText.text = count.ToString();
                             CountInput.text = count.ToString();
                             // Shows the per-facility upgrade_cost for one unit, not multiplied by
@@ -616,8 +616,8 @@ public class HdetailControl : MonoBehaviour
             return;
         }
 
-        int hhare_count = StageManager.Instance.SchoolInfo.HardwareInfo.GetHardHareCount(conf.kind, conf.level, HardwareState.Normal);
-        if(hhare_count <= 0)
+        int normal_count = StageManager.Instance.SchoolInfo.HardwareInfo.GetHardwareCount(conf.kind, conf.level, HardwareState.Normal);
+        if(normal_count <= 0)
         {
             ShowPrompt("没有可以升级的建筑！");
             return;
@@ -625,9 +625,9 @@ public class HdetailControl : MonoBehaviour
         int count;
         // The count must parse and lie between 1 and the available count. Otherwise the input is
         // reset to the maximum; for example, with 5 available, an input of 7 becomes 5.
-        if(!int.TryParse(CountInput.text, out count) || count <= 0 || count > hhare_count)
+        if(!int.TryParse(CountInput.text, out count) || count <= 0 || count > normal_count)
         {
-            CountInput.text = hhare_count.ToString();
+            CountInput.text = normal_count.ToString();
             ShowPrompt("升级数量错误！");
             return;
         }

@@ -52,7 +52,7 @@ public class HkeepControl : MonoBehaviour
         {
             foreach (var level in kind.HardwareLevels.Values)
             {
-                count = info.HardwareInfo.GetHardHareCount(level.kind, level.level, false);
+                count = info.HardwareInfo.GetHardwareCount(level.kind, level.level, false);
                 if(count > 0)
                 {
                     // The fee is the count times that level's keep_cost, in int; for example, 3 ×

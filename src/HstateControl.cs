@@ -41,7 +41,7 @@ public class HstateControl : MonoBehaviour {
             if (conf.must == 0 || conf.capacity < 0) {
                 continue;
             }
-            int total = conf.capacity * si.HardwareInfo.GetHardHareCount(conf.kind, true);
+            int total = conf.capacity * si.HardwareInfo.GetHardwareCount(conf.kind, true);
             int need = conf.kind == teacher ? si.TeacherInfo.TotalCount : si.StudentInfo.ExpectCount;
             ShowItem(index, conf.name, total, need, ref height);
             index++;

@@ -211,7 +211,7 @@ namespace HeadMaster.Tests
             Assert.Contains("升级费用不足！", game.Run("click UpgradePanel/ConfirmButton"));
             School.IncreaseMoney(1);
             Assert.Contains("升级中", game.Run("click UpgradePanel/ConfirmButton"));
-            Assert.Equal(1, School.HardwareInfo.GetHardHareCount(1, 1, HardwareState.Upgrade));
+            Assert.Equal(1, School.HardwareInfo.GetHardwareCount(1, 1, HardwareState.Upgrade));
             Assert.Equal(0, School.Money);
             game.Run("call HdetailControl.OnCloseClick");
             game.Run("call HandleControl.OnMenuClick");
@@ -245,15 +245,15 @@ namespace HeadMaster.Tests
             game.Run("call HdetailControl.OnCloseClick");
             game.Run("call HandleControl.OnMenuClick");
             GameControl.Instance.SetSpeed(10);
-            Assert.True(game.Until(() => School.HardwareInfo.GetHardHareCount(6, 1, HardwareState.Normal) == 2, 200, 1));
+            Assert.True(game.Until(() => School.HardwareInfo.GetHardwareCount(6, 1, HardwareState.Normal) == 2, 200, 1));
             Open(game, "Hardware", "Hdetail");
             game.Run("call HdetailControl.OnBatchUpgradeClick");
             game.Run("pick KindDrop 5");
             Assert.Contains("UpgradePanel/CountText \"2\"", game.Look());
             game.Run("type CountInput 1");
             game.Run("click UpgradePanel/ConfirmButton");
-            Assert.Equal(1, School.HardwareInfo.GetHardHareCount(6, 1, HardwareState.Upgrade));
-            Assert.Equal(1, School.HardwareInfo.GetHardHareCount(6, 1, HardwareState.Normal));
+            Assert.Equal(1, School.HardwareInfo.GetHardwareCount(6, 1, HardwareState.Upgrade));
+            Assert.Equal(1, School.HardwareInfo.GetHardwareCount(6, 1, HardwareState.Normal));
             string reopened = game.Run("call HdetailControl.OnBatchUpgradeClick");
             Assert.Contains("KindDrop/captionText \"教学楼\"", reopened);
             Assert.Contains("UpgradePanel/CountText \"1\"", reopened);

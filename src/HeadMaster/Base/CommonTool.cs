@@ -17,14 +17,14 @@ namespace HeadMaster.Base
             if (value < 100000000)
             {
                 // The first decimal is truncated, not rounded: 123456 gives "12.3万".
-                int num1 = (int)(value / 10000);
-                int num2 = (int)(value % 10000 / 1000);
-                return num1 + "." + num2 + "万";
+                int wan = (int)(value / 10000);
+                int wan_tenth = (int)(value % 10000 / 1000);
+                return wan + "." + wan_tenth + "万";
             }
             // From 100000000 up the unit is 亿: 250000000 gives "2.5亿".
-            int num3 = (int)(value / 100000000);
-            int num4 = (int)(value % 100000000 / 10000000);
-            return num3 + "." + num4 + "亿";
+            int yi = (int)(value / 100000000);
+            int yi_tenth = (int)(value % 100000000 / 10000000);
+            return yi + "." + yi_tenth + "亿";
         }
     }
 

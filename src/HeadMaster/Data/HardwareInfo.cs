@@ -64,7 +64,7 @@ namespace HeadMaster.Data {
             int count = 0;
             foreach(HardwareKind kind in ConfManager.Instance.HardwareKinds.Values) {
                 // Passes true, so facilities under construction already take up their area.
-                count += kind.area * GetHardHareCount(kind.kind, true);
+                count += kind.area * GetHardwareCount(kind.kind, true);
             }
             return count;
         }
@@ -92,7 +92,7 @@ namespace HeadMaster.Data {
                 foreach(KeyValuePair<int, HardwareLevel> kv in kind.HardwareLevels) {
                     // Counts only finished facilities, so a level with no finished copies adds
                     // nothing.
-                    count += GetHardHareCount(kind.kind, kv.Key) * kv.Value.score;
+                    count += GetHardwareCount(kind.kind, kv.Key) * kv.Value.score;
                 }
             }
             return count;
@@ -104,10 +104,10 @@ namespace HeadMaster.Data {
             int count = 0;
             // Entry 3 of PrestigeRadio2s caps the facility prestige, so for example 10 facilities
             // at 30 prestige against a max of 200 give 200.
-            PrestigeRadio radio = ConfManager.Instance.PrestigeRadio2s[3];
+            PrestigeRadio radio = ConfManager.Instance.PrestigeRadio2s[(int)PrestigeType.Hardware];
             foreach(HardwareKind kind in ConfManager.Instance.HardwareKinds.Values) {
                 foreach(KeyValuePair<int, HardwareLevel> kv in kind.HardwareLevels) {
-                    count += GetHardHareCount(kind.kind, kv.Key) * kv.Value.prestige;
+                    count += GetHardwareCount(kind.kind, kv.Key) * kv.Value.prestige;
                 }
             }
             if(count > radio.max) {
@@ -123,38 +123,38 @@ namespace HeadMaster.Data {
             // by the share it holds.
             float effect = 0;
             HardwareLevel level;
-            int num = 0, cap = 0, total = 0;
+            int rest = 0, cap = 0, total = 0;
 
             // 计算学生容纳量
-            if(id == 10100) {
+            if(id == (int)EffectType.TeachGrow0R) {
                 total = _school_info.TeacherInfo.TotalCount;
             } else {
                 total = _school_info.StudentInfo.TotalCount1;
             }
             foreach(HardwareKind kind in ConfManager.Instance.HardwareKinds.Values) {
-                num = total;
+                rest = total;
                 // Walks kind.Levels backwards, so the highest level is filled first if Levels is
                 // in ascending order.
                 for(int i = kind.Levels.Count-1; i >=0; i--) {
                     level = kind.HardwareLevels[kind.Levels[i]];
                     // Where a kind has no capacity or nobody is counted, the top level's full
                     // effect is added once and lower levels are skipped.
-                    if(kind.capacity <= 0 || num == 0) {
+                    if(kind.capacity <= 0 || rest == 0) {
                         // 容量为0或容量不符时，直接走一次
                         effect += level.GetEffect(id);
                         break;
                     }
-                    cap = kind.capacity * GetHardHareCount(level.kind, level.level);
+                    cap = kind.capacity * GetHardwareCount(level.kind, level.level);
                     // Example: total 100, a top level with 60 seats adds 60/100 of its effect,
                     // then the next level with 80 seats adds the remaining 40/100.
-                    if(cap >= num) {
-                        effect += level.GetEffect(id) * num / total;
+                    if(cap >= rest) {
+                        effect += level.GetEffect(id) * rest / total;
                         break;
                     } else {
                         // Division comes after multiplication, so a total of 0 never reaches this
-                        // line because num would already be 0.
+                        // line because rest would already be 0.
                         effect += level.GetEffect(id) * cap / total;
-                        num -= cap;
+                        rest -= cap;
                     }
                 }
             }
@@ -206,7 +206,7 @@ namespace HeadMaster.Data {
                 foreach(HardwareLevel level in kind.HardwareLevels.Values) {
                     // Counts buildings under construction too, which matches the monthly warning
                     // but not GetEffect.
-                    cap += kind.capacity * GetHardHareCount(kind.kind, level.level, true);
+                    cap += kind.capacity * GetHardwareCount(kind.kind, level.level, true);
                 }
                 if(min < 0 || min > cap) {
                     min = cap;
@@ -227,7 +227,7 @@ namespace HeadMaster.Data {
                 }
                 cap = 0;
                 foreach(HardwareLevel level in kind.HardwareLevels.Values) {
-                    cap += kind.capacity * GetHardHareCount(kind.kind, level.level, true);
+                    cap += kind.capacity * GetHardwareCount(kind.kind, level.level, true);
                 }
                 if(min < 0 || min > cap) {
                     min = cap;
@@ -238,7 +238,7 @@ namespace HeadMaster.Data {
         /// <summary>
         /// 获取指定状态的硬件数量
         /// </summary>
-        public int GetHardHareCount(int kind, int level, HardwareState state) {
+        public int GetHardwareCount(int kind, int level, HardwareState state) {
             if(!_hardware_dict.ContainsKey(kind)) {
                 return 0;
             }
@@ -253,7 +253,7 @@ namespace HeadMaster.Data {
         /// <summary>
         /// 获取指定的硬件数量
         /// </summary>
-        public int GetHardHareCount(int kind, int level, bool flag = false) {
+        public int GetHardwareCount(int kind, int level, bool flag = false) {
             if(!_hardware_dict.ContainsKey(kind)) {
                 return 0;
             }
@@ -271,7 +271,7 @@ namespace HeadMaster.Data {
         /// <summary>
         /// 获取指定的硬件数量
         /// </summary>
-        public int GetHardHareCount(int kind, bool flag = false) {
+        public int GetHardwareCount(int kind, bool flag = false) {
             if(!_hardware_dict.ContainsKey(kind)) {
                 return 0;
             }
@@ -413,8 +413,8 @@ namespace HeadMaster.Data {
             int total = 0;
             // Students are checked against the expected count, not the current one, so the warning
             // comes before the shortfall.
-            int need1 = _school_info.StudentInfo.ExpectCount;
-            int need2 = _school_info.TeacherInfo.TotalCount;
+            int student_need = _school_info.StudentInfo.ExpectCount;
+            int teacher_need = _school_info.TeacherInfo.TotalCount;
             int teacher = ConfManager.Instance.SchoolParams["TeacherHardware"];
             foreach(HardwareKind kind in ConfManager.Instance.HardwareKinds.Values) {
                 if(kind.must == 0 || kind.capacity < 0) {
@@ -422,13 +422,13 @@ namespace HeadMaster.Data {
                 }
                 total = 0;
                 foreach(HardwareLevel level in kind.HardwareLevels.Values) {
-                    total += kind.capacity * GetHardHareCount(kind.kind, level.level, true);
+                    total += kind.capacity * GetHardwareCount(kind.kind, level.level, true);
                 }
                 // Both shortage cases use the same HardwareWarn1 text, filled in with the kind
                 // name.
-                if(kind.kind == teacher && total < need2) {
+                if(kind.kind == teacher && total < teacher_need) {
                     DoPromptEvent(OnHardwarePrompt, string.Format(ConfManager.Instance.PromptKeys["HardwareWarn1"], kind.name));
-                } else if(kind.kind != teacher && total < need1) {
+                } else if(kind.kind != teacher && total < student_need) {
                     DoPromptEvent(OnHardwarePrompt, string.Format(ConfManager.Instance.PromptKeys["HardwareWarn1"], kind.name));
                 }
             }

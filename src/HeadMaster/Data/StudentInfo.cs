@@ -321,7 +321,6 @@ namespace HeadMaster.Data {
 		//生成奖牌
 		public bool GenerateMedal(StudentMedal conf) {
 			int total = GetSkill(conf.skill);
-			int year = _school_info.TimeManager.CurrentYear;
 			foreach (var val in _his_grade_dict.Values) {
 				total += val.GetSkillCount((StudentSkill)conf.skill);
 			}
@@ -420,7 +419,6 @@ namespace HeadMaster.Data {
 		//计算学生精彩分数
 		public int CalcNotableScore() {
 			int total = 0;
-			PrestigeRadio result = ConfManager.Instance.PrestigeRadio2s[5];
 			foreach (var val in ConfManager.Instance.StudentMedals) {
 				total += (MedalData.GetCount(val.Key) * val.Value.score );
 			}
@@ -433,7 +431,7 @@ namespace HeadMaster.Data {
 		//计算学校会考的声望
 		public int CalcHtestPrestige() {
 			int total = 0;
-			PrestigeRadio result = ConfManager.Instance.PrestigeRadio2s[2];
+			PrestigeRadio result = ConfManager.Instance.PrestigeRadio2s[(int)PrestigeType.Hightest];
 			foreach (var val in ConfManager.Instance.StudentAdmits) {
 				total += (GetTotalAdmit(val.level, result.year_limit) * val.per_prestige) / 100;
 			}
@@ -446,7 +444,7 @@ namespace HeadMaster.Data {
 		//计算技能比赛的声望
 		public int CalcCtestPrestige() {
 			int total = 0;
-			PrestigeRadio result = ConfManager.Instance.PrestigeRadio2s[4];
+			PrestigeRadio result = ConfManager.Instance.PrestigeRadio2s[(int)PrestigeType.Contest];
 			foreach (var val in ConfManager.Instance.StudentCtests) {
 				total += (GetTotalCtest(val.Key, result.year_limit) * val.Value.prestige);
 			}
@@ -457,7 +455,7 @@ namespace HeadMaster.Data {
 		//计算学生精彩声望
 		public int CalcNotablePrestige() {
 			int total = 0;
-			PrestigeRadio result = ConfManager.Instance.PrestigeRadio2s[5];
+			PrestigeRadio result = ConfManager.Instance.PrestigeRadio2s[(int)PrestigeType.Notable];
 			foreach (var val in ConfManager.Instance.StudentMedals) {
 				total += (MedalData.GetCount(val.Key) * val.Value.prestige);
 			}
@@ -790,7 +788,7 @@ namespace HeadMaster.Data {
 			}
 			if (index == _births.Count)
 				_births.Add(birth);
-			this._count++;
+			_count++;
 		}
 		//获取最年轻年龄
 		public int GetAgeY() {
@@ -858,7 +856,7 @@ namespace HeadMaster.Data {
 			} else {
 				// Saves without birth years give every teacher the level's max_age as their age.
 				int birth = _school_info.TimeManager.CurrentYear - ConfManager.Instance.TeacherLevels[_level].max_age;
-				for (int L1 = 0; L1 < _count; L1++)
+				for (int i = 0; i < _count; i++)
 					_births.Add(birth);
 			}
 		}

@@ -116,7 +116,7 @@ namespace HeadMaster.Data
 		}
 		
 		// 处理教师(雇佣的教师签约成功)
-		public void HanleEmploy(int id)
+		public void HandleEmploy(int id)
 		{
 			if (!_employ_dict.ContainsKey(id)) return;
 			
@@ -439,7 +439,7 @@ namespace HeadMaster.Data
 			int prestige = 0;
 
 			// The cap is read from entry 1 of PrestigeRadio2s.
-			PrestigeRadio pr = ConfManager.Instance.PrestigeRadio2s[1];
+			PrestigeRadio pr = ConfManager.Instance.PrestigeRadio2s[(int)PrestigeType.Teacher];
 			
 			foreach (KeyValuePair<int, TeacherLevel> pair in ConfManager.Instance.TeacherLevels)
 			{
@@ -461,7 +461,7 @@ namespace HeadMaster.Data
 			float grow_delta;
 			float radio;
 			int subject, count, total;
-			float base_grow_radio = _school_info.GetEffect(-1, 10100);
+			float base_grow_radio = _school_info.GetEffect(-1, (int)EffectType.TeachGrow0R);
 
 			TeachSubject ts;
 			// Walks every enum value from TeachTime1 to TeachTime15. The value mod 100 is the
@@ -892,7 +892,7 @@ namespace HeadMaster.Data
 
 			// 打包 - 教师
 			ArrayList array = new ArrayList();
-			ArrayList arr2 = new ArrayList();
+			ArrayList employ_array = new ArrayList();
 			
 			foreach (TeacherData data in _teacher_list)
 			{
@@ -900,11 +900,11 @@ namespace HeadMaster.Data
 			}
 			foreach (EmployData data in _employ_dict.Values)
 			{
-				arr2.Add(data.Pack());
+				employ_array.Add(data.Pack());
 			}
 
 			table["teacher"] = array;
-			table["employ"] = arr2;
+			table["employ"] = employ_array;
 
 			// Growth is stored encoded and is read back by HashCodeTool.Decode in Init.
 			table["grow"] = HashCodeTool.Encode(_grow_dict);

@@ -46,7 +46,7 @@ namespace HeadMaster.Event
                 }
                 else if (cm == s.hold_month && cd == s.hold_day)
                 {
-                    if (_school_info.ActivityInfo.GetActive(s.id) == -2 
+                    if (_school_info.ActivityInfo.GetActive(s.id) == (int)ActivityHold.Hold 
                         || s.nhold_desc != string.Empty)
                     {
                         e = _event_manager.AllocEvent();

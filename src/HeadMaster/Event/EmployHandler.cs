@@ -152,7 +152,7 @@ namespace HeadMaster.Event
             {
                 _school_info.TeacherInfo.AppendTeacher(level, subject, GetArg("birth", _school_info.TimeManager.CurrentYear));
             }
-            _school_info.TeacherInfo.HanleEmploy((int)_employ_type);
+            _school_info.TeacherInfo.HandleEmploy((int)_employ_type);
             Finish();
         }
     }

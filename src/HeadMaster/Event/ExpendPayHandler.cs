@@ -66,7 +66,7 @@ namespace HeadMaster.Event
             }
             else if (_school_info.CanLoan())
             {
-                _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle2, OnLoadClick);
+                _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle2, OnLoanClick);
             }
             else
             {
@@ -94,7 +94,7 @@ namespace HeadMaster.Event
             Finish();
         }
 
-        private void OnLoadClick()
+        private void OnLoanClick()
         {
             _loan_control.Show(OnResetCall);
         }

@@ -19,15 +19,13 @@ namespace HeadMaster.Event
         {
             int scount;
             int acount;
-            int count = CalcCount(3, out scount, out acount);
-            int s1_count = scount;
-            int s1_scount = acount;
+            int count = CalcCount((int)GradeType.High3, out scount, out acount);
             int year = _school_info.TimeManager.CurrentYear;
             // The school year shown runs from the previous calendar year to the current one.
             int last_year = year - 1;
             _popup_control.SetTitle(_popup_msg.title);
             // Placeholders are last year, this year, total, S name, S count, A name, A count.
-            _popup_control.SetContent(string.Format(_popup_msg.content, last_year, year, count, ConfManager.Instance.StudentLevels[ConfManager.Instance.SchoolParams["StudentSLevel"]].name, s1_count, ConfManager.Instance.StudentLevels[ConfManager.Instance.SchoolParams["StudentALevel"]].name, s1_scount));
+            _popup_control.SetContent(string.Format(_popup_msg.content, last_year, year, count, ConfManager.Instance.StudentLevels[ConfManager.Instance.SchoolParams["StudentSLevel"]].name, scount, ConfManager.Instance.StudentLevels[ConfManager.Instance.SchoolParams["StudentALevel"]].name, acount));
             _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle, OnClick);
             _popup_control.SetClose(OnClick, 5);
         }
@@ -55,7 +53,7 @@ namespace HeadMaster.Event
         protected override void OnClick()
         {
             // The event still finishes when grade 3 has no students.
-            var grade_info = _school_info.StudentInfo.GetGradeInfo(3, false);
+            var grade_info = _school_info.StudentInfo.GetGradeInfo((int)GradeType.High3, false);
 
             if (grade_info != null)
             {

@@ -22,7 +22,7 @@ namespace HeadMaster.Event
 
         protected override void OnWork()
         {
-            if (!_school_info.TeacherInfo.CanEmploy(4))
+            if (!_school_info.TeacherInfo.CanEmploy(EmployType.Inti))
             {
                 return;
             }

@@ -35,8 +35,8 @@ namespace HeadMaster.Event
                 asum += acount;
             }
             int tcount = _school_info.TeacherInfo.TotalCount;
-            int scount1 = _school_info.TeacherInfo.LevelCount(ConfManager.Instance.SchoolParams["TeacherSLevel"]);
-            int scount2 = _school_info.TeacherInfo.LevelCount(ConfManager.Instance.SchoolParams["TeacherALevel"]);
+            int tea_scount = _school_info.TeacherInfo.LevelCount(ConfManager.Instance.SchoolParams["TeacherSLevel"]);
+            int tea_acount = _school_info.TeacherInfo.LevelCount(ConfManager.Instance.SchoolParams["TeacherALevel"]);
             int to_year = _school_info.TimeManager.CurrentYear;
             // The popup names the span as previous year to current year, e.g. 2 and 3 when
             // CurrentYear is 3.
@@ -47,8 +47,8 @@ namespace HeadMaster.Event
                 from_year, to_year, stotal, tcount, 
                 ConfManager.Instance.StudentLevels[ConfManager.Instance.SchoolParams["StudentSLevel"]].name, ssum, 
                 ConfManager.Instance.StudentLevels[ConfManager.Instance.SchoolParams["StudentALevel"]].name, asum, 
-                ConfManager.Instance.TeacherLevels[ConfManager.Instance.SchoolParams["TeacherSLevel"]].name, scount1, 
-                ConfManager.Instance.TeacherLevels[ConfManager.Instance.SchoolParams["TeacherALevel"]].name, scount2));
+                ConfManager.Instance.TeacherLevels[ConfManager.Instance.SchoolParams["TeacherSLevel"]].name, tea_scount, 
+                ConfManager.Instance.TeacherLevels[ConfManager.Instance.SchoolParams["TeacherALevel"]].name, tea_acount));
             // Starting from 0 makes Callback open grade 1 first.
             _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle, () => Callback(0));
         }

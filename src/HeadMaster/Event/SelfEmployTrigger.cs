@@ -56,25 +56,25 @@ namespace HeadMaster.Event
         private int RandomLevel(out int wage)
         {
             wage = 0;
-            EmploySelf level = null;
-            foreach(EmploySelf l in ConfManager.Instance.EmploySelfs)
+            EmploySelf self = null;
+            foreach(EmploySelf e in ConfManager.Instance.EmploySelfs)
             {
-                if(l.school_level == _school_info.Level)
+                if(e.school_level == _school_info.Level)
                 {
-                    level = l;
+                    self = e;
                 }
             }
-            if(level == null)
+            if(self == null)
                 return -1;
-            int r = ConfManager.Instance.Random(0, level.total_weight);
-            for(int i = 0;i < level.weights.Count;++ i)
+            int r = ConfManager.Instance.Random(0, self.total_weight);
+            for(int i = 0;i < self.weights.Count;++ i)
             {
-                if(r < level.weights[i])
+                if(r < self.weights[i])
                 {
-                    wage = ConfManager.Instance.TeacherLevels[level.levels[i]].wage;
-                    return level.levels[i];
+                    wage = ConfManager.Instance.TeacherLevels[self.levels[i]].wage;
+                    return self.levels[i];
                 }
-                r -= level.weights[i];
+                r -= self.weights[i];
             }
             return -1;
         }

@@ -30,7 +30,7 @@ namespace HeadMaster.Event
         {
             StringBuilder b = new StringBuilder();
             try {
-                int level, grade;
+                int level, count;
                 Hashtable item;
                 Dictionary<int, int> uinfo = new Dictionary<int, int>();
                 ArrayList list = info._args["info"] as ArrayList;
@@ -38,12 +38,12 @@ namespace HeadMaster.Event
                     foreach (object obj in list) {
                         item = obj as Hashtable;
                         level = int.Parse(item["level"].ToString());
-                        grade = item.ContainsKey("count") ? int.Parse(item["count"].ToString()) : 1;
+                        count = item.ContainsKey("count") ? int.Parse(item["count"].ToString()) : 1;
                         if (uinfo.ContainsKey(level)) {
-                            uinfo[level] += grade;
+                            uinfo[level] += count;
                         }
                         else {
-                            uinfo[level] = grade;
+                            uinfo[level] = count;
                         }
                     }
                 }

@@ -42,8 +42,7 @@ namespace HeadMaster.Event
         {
             int level = _event_info._args.ContainsKey("level") ? int.Parse(_event_info._args["level"].ToString()) : 0;
             TeacherLevel tlevel = ConfManager.Instance.TeacherLevels[level];
-            object obj = _event_info._args["info"];
-            Hashtable item = obj as Hashtable;
+            Hashtable item = _event_info._args["info"] as Hashtable;
             if (item != null) {
                 var info = HashCodeTool.Decode(item);
                 foreach (var key in info.Keys) {

@@ -22,12 +22,12 @@ namespace HeadMaster.Event
         {
             int slevel = ConfManager.Instance.SchoolParams["TeacherSLevel"];
             int alevel = ConfManager.Instance.SchoolParams["TeacherALevel"];
-            int scount = info._args.ContainsKey("count") ? int.Parse(info._args["count"].ToString()) : 0;
+            int count = info._args.ContainsKey("count") ? int.Parse(info._args["count"].ToString()) : 0;
             int slcount = _school_info.TeacherInfo.RetireLCount(slevel);
             int alcount = _school_info.TeacherInfo.RetireLCount(alevel);
 
             _popup_control.SetTitle(_popup_msg.title);
-            _popup_control.SetContent(string.Format(_popup_msg.content, scount, ConfManager.Instance.TeacherLevels[slevel].name, slcount, ConfManager.Instance.TeacherLevels[alevel].name, alcount));
+            _popup_control.SetContent(string.Format(_popup_msg.content, count, ConfManager.Instance.TeacherLevels[slevel].name, slcount, ConfManager.Instance.TeacherLevels[alevel].name, alcount));
             _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle, OnClick);
             _popup_control.SetClose(OnClick, 5);
         }

@@ -194,8 +194,6 @@ namespace HeadMaster.Event
 									}
 								}
 							}
-						} else {
-							continue;
 						}
 					}
 					break;
