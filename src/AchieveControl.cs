@@ -58,42 +58,42 @@ public class AchieveControl : MonoBehaviour
             ++index;
         }
 
-        foreach (StudentUniv new_univ in ConfManager.Instance.StudentUnivs.Values)
+        foreach (StudentUniv univ in ConfManager.Instance.StudentUnivs.Values)
         {
-            count = school_info.StudentInfo.GetTotalUniv(new_univ.id, -1);
+            count = school_info.StudentInfo.GetTotalUniv(univ.id, -1);
             if (count > 0)
             {
-                ShowItem(index, new_univ.name, count, ref height);
+                ShowItem(index, univ.name, count, ref height);
                 ++index;
             }
         }
 
-        foreach (StudentMedal new_medal in ConfManager.Instance.StudentMedals.Values)
+        foreach (StudentMedal medal in ConfManager.Instance.StudentMedals.Values)
         {
-            count = school_info.StudentInfo.MedalData.GetCount(new_medal.id);
+            count = school_info.StudentInfo.MedalData.GetCount(medal.id);
             if (count > 0)
             {
-                ShowItem(index, new_medal.name, count, ref height);
+                ShowItem(index, medal.name, count, ref height);
                 ++index;
             }
         }
 
-        foreach (StudentStory new_story in ConfManager.Instance.StudentStorys.Values)
+        foreach (StudentStory story in ConfManager.Instance.StudentStorys.Values)
         {
-            if (school_info.StudentInfo.StoryData.IsExist(new_story.id))
+            if (school_info.StudentInfo.StoryData.IsExist(story.id))
             {
                 // Stories are only present or absent, so a found story always shows a count of 1.
-                ShowItem(index, new_story.name, 1, ref height);
+                ShowItem(index, story.name, 1, ref height);
                 ++index;
             }
         }
 
-        foreach (StudentCtest new_ctest in ConfManager.Instance.StudentCtests.Values)
+        foreach (StudentCtest ctest in ConfManager.Instance.StudentCtests.Values)
         {
-            count = school_info.StudentInfo.GetTotalCtest(new_ctest.id, -1);
+            count = school_info.StudentInfo.GetTotalCtest(ctest.id, -1);
             if (count > 0)
             {
-                ShowItem(index, new_ctest.name + new_ctest.vice, count, ref height);
+                ShowItem(index, ctest.name + ctest.vice, count, ref height);
                 ++index;
             }
         }

@@ -49,9 +49,9 @@ public class AdmitControl : MonoBehaviour
     private void ShowLeftData(int grade, ref int index, ref float height)
     {
         HeadMaster.Data.GradeInfo info = StageManager.Instance.SchoolInfo.StudentInfo.GetGradeInfo(grade, true);
-        foreach (var new_univ in ConfManager.Instance.StudentUnivs.Values)
+        foreach (var univ in ConfManager.Instance.StudentUnivs.Values)
         {
-            ShowLeftItem(index, new_univ, info, ref height);
+            ShowLeftItem(index, univ, info, ref height);
             ++index;
         }
     }
@@ -61,9 +61,9 @@ public class AdmitControl : MonoBehaviour
         HeadMaster.Data.GradeInfo info = StageManager.Instance.SchoolInfo.StudentInfo.GetGradeInfo(grade, true);
         // StudentAdmits is enumerated directly, not via Values; each row is looked up by
         // conf.level, not by id.
-        foreach (var new_admit in ConfManager.Instance.StudentAdmits)
+        foreach (var admit in ConfManager.Instance.StudentAdmits)
         {
-            ShowRightItem(index, new_admit, info, ref height);
+            ShowRightItem(index, admit, info, ref height);
             ++index;
         }
     }
@@ -91,7 +91,7 @@ public class AdmitControl : MonoBehaviour
     private void ShowAdmitData()
     {
         // Grade 3 is the grade whose exam results are shown; the header and both lists use it.
-        int grade = 3;
+        int grade = (int)HeadMaster.Data.GradeType.High3;
 
         HeadMaster.Data.GradeInfo grade_info = StageManager.Instance.SchoolInfo.StudentInfo.GetGradeInfo(grade, true);
         MsgText.text = "参加高考人数为:" + grade_info.TotalCount;

@@ -17,7 +17,7 @@ public class AdsControl : MonoBehaviour
         // and falls back to its failure result.
         try
         {
-            _gdt_instance = base.gameObject.AddComponent<CallGDT>();
+            _gdt_instance = gameObject.AddComponent<CallGDT>();
         }
         catch (System.Exception ex)
         {

@@ -22,7 +22,7 @@ public class AppControl : MonoBehaviour, IAppControl
         Instance = this;
         _expected_list = new List<string>();
         _unwanted_list = new List<string>();
-        _app_handler = base.gameObject.AddComponent<HykbControl>();
+        _app_handler = gameObject.AddComponent<HykbControl>();
     }
 
     private void Start()

@@ -133,7 +133,7 @@ public class BudgetControl : MonoBehaviour
             // No shortfall: the prompt shows the money left after the last forecast month.
             if (!is_prompt)
             {
-                PromptText.text = string.Format(ConfManager.Instance.PromptKeys["BudgetGood"], "今", end_month, CommonTool.ValueToCStr((save_money - total_cost)));
+                PromptText.text = string.Format(ConfManager.Instance.PromptKeys["BudgetGood"], "今", end_month, CommonTool.ValueToCStr(save_money - total_cost));
             }
         }
         else
@@ -226,7 +226,7 @@ public class BudgetControl : MonoBehaviour
 
             if (!is_prompt)
             {
-                PromptText.text = string.Format(ConfManager.Instance.PromptKeys["BudgetGood"], "明", end_month, CommonTool.ValueToCStr((save_money - total_cost)));
+                PromptText.text = string.Format(ConfManager.Instance.PromptKeys["BudgetGood"], "明", end_month, CommonTool.ValueToCStr(save_money - total_cost));
             }
         }
     }

@@ -41,7 +41,7 @@ public class CorporControl : MonoBehaviour {
 
     private void ShowChange() {
         // Shows the clubs' total effect rounded to one decimal, so 2.46 displays as 2.5.
-        ChangeText.text = string.Format("{0:F1}", StageManager.Instance.SchoolInfo.CorporInfo.GetEffect(2));
+        ChangeText.text = string.Format("{0:F1}", StageManager.Instance.SchoolInfo.CorporInfo.GetEffect((int)HeadMaster.Conf.EffectType.StudentQualt));
     }
 
     private void ShowData(ref int index, ref float height) {

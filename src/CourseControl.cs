@@ -78,7 +78,7 @@ public class CourseControl : MonoBehaviour {
             return;
         }
 
-        float pressure = (HeadMaster.Conf.ConfManager.Instance.TeachSubjects[subject]).GetEffect(1);
+        float pressure = HeadMaster.Conf.ConfManager.Instance.TeachSubjects[subject].GetEffect((int)HeadMaster.Conf.EffectType.StudentPress);
         ChangeOverplus(-1);
         ChangePressure(pressure);
         _course_dict[subject] += 1;
@@ -93,7 +93,7 @@ public class CourseControl : MonoBehaviour {
             return;
         }
 
-        float pressure = (HeadMaster.Conf.ConfManager.Instance.TeachSubjects[subject]).GetEffect(1);
+        float pressure = HeadMaster.Conf.ConfManager.Instance.TeachSubjects[subject].GetEffect((int)HeadMaster.Conf.EffectType.StudentPress);
         ChangeOverplus(1);
         ChangePressure(-pressure);
         _course_dict[subject] -= 1;
@@ -155,7 +155,7 @@ public class CourseControl : MonoBehaviour {
         _overplus -= def_count;
         _course_dict[conf.id] = def_count;
         // Pressure adds count times the per-lesson effect, so 4 lessons at 1.5 add 6.
-        _pressure += def_count * conf.GetEffect(1);
+        _pressure += def_count * conf.GetEffect((int)HeadMaster.Conf.EffectType.StudentPress);
         count.text = def_count.ToString();
         incre.onClick.RemoveAllListeners();
         decre.onClick.RemoveAllListeners();

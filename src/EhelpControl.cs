@@ -65,13 +65,13 @@ public class EhelpControl : MonoBehaviour
         Transform item      = ListControl.GetChild(index, "Prefab/EhelpItem");
         Text name_text      = item.GetChild(0).GetComponent<Text>();
         Text fee_text       = item.GetChild(1).GetComponent<Text>();
-        Text charge_text    = item.GetChild(2).GetComponent<Text>();
+        Text choose_text    = item.GetChild(2).GetComponent<Text>();
 
         name_text.text      = conf.name;
         // Percentage of the charge with integer division, so it truncates: charge 1500 at ratio 85
         // gives 1275.
         fee_text.text       = (_charge * school_conf.charge_ratios[conf.level] / 100).ToString();
-        charge_text.text    = (school_conf.choose_fees[conf.level]).ToString();
+        choose_text.text    = school_conf.choose_fees[conf.level].ToString();
 
         item.gameObject.SetActive(true);
 

@@ -141,10 +141,10 @@ public class EnrollControl : MonoBehaviour
         int actual          = info.HardwareInfo.StudentCapacity() - info.StudentInfo.TotalCount1;
         int actual_min      = ConfManager.Instance.SchoolParams["EnrollMin"];
         // This copy is only for the capacity label and is floored at 0.
-        int actual_max1     = actual;
-        if (actual_max1 < 0)
+        int free_places     = actual;
+        if (free_places < 0)
         {
-            actual_max1     = 0;
+            free_places     = 0;
         }
         // The result is min(free places, expected), then raised to the minimum, so the minimum
         // wins: 5 free, 40 expected, minimum 10 gives 10.
@@ -159,7 +159,7 @@ public class EnrollControl : MonoBehaviour
 
         ExpectText.text     = expect.ToString();
         ActualText.text     = actual.ToString();
-        ActualPrompt.text   = "建筑还能容纳" + actual_max1;
+        ActualPrompt.text   = "建筑还能容纳" + free_places;
         PlanPrompt.text     = "最小" + actual_min + "最大" + actual;
         PlanInput.text      = actual.ToString();
     }

@@ -136,10 +136,10 @@ public class GameControl : MonoBehaviour
         {
             return res;
         }
-        int index = _sponsor_dict[level].Count;
+        int count = _sponsor_dict[level].Count;
         // Random.Range with int arguments excludes the upper bound, so for a list of 3 the index
         // is 0, 1 or 2.
-        return _sponsor_dict[level][Random.Range(0, index)];
+        return _sponsor_dict[level][Random.Range(0, count)];
     }
 
     private void LoadSpeed()
@@ -180,9 +180,9 @@ public class GameControl : MonoBehaviour
         System.Text.StringBuilder builder = new System.Text.StringBuilder();
         builder.Append("http://game.example:8080/login.php");
         builder.Append("?plat_id=");
-        builder.Append(1);
+        builder.Append(GameConfig.PlatID);
         builder.Append("&game_id=");
-        builder.Append(10001);
+        builder.Append(GameConfig.GameID);
         builder.Append("&login_ip=");
         builder.Append(Network.player.ipAddress);
         builder.Append("&user_key=");
@@ -196,7 +196,7 @@ public class GameControl : MonoBehaviour
         System.Text.StringBuilder builder = new System.Text.StringBuilder();
         builder.Append("http://yxzm.example:8080/yxzm/sponsor.php");
         builder.Append("?plat_id=");
-        builder.Append(1);
+        builder.Append(GameConfig.PlatID);
         HttpService.Instance.AsyncGet(builder.ToString(), SponsorCallback);
     }
 

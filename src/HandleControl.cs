@@ -384,9 +384,9 @@ public class HandleControl : MonoBehaviour {
         System.Text.StringBuilder builder = new System.Text.StringBuilder();
         builder.Append("http://yxzm.example:8080/yxzm/game.php");
         builder.Append("?plat_id=");
-        builder.Append(1);
+        builder.Append(GameConfig.PlatID);
         builder.Append("&game_id=");
-        builder.Append(10001);
+        builder.Append(GameConfig.GameID);
         builder.Append("&user_name=");
         // Only the school name is escaped. The other values are numbers, the time code, the device
         // id and the version, and are appended as they are.

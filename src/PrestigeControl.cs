@@ -59,11 +59,11 @@ public class PrestigeControl : MonoBehaviour
         var t = ListControl.GetChild(index, "Prefab/PrestigeItem");
 
         var type_text = t.GetChild(0).GetComponent<Text>();
-        var total_text = t.GetChild(1).GetComponent<Text>();
+        var radio_text = t.GetChild(1).GetComponent<Text>();
         var count_text = t.GetChild(2).GetComponent<Text>();
         var max_text = t.GetChild(3).GetComponent<Text>();
         type_text.text = conf.name;
-        total_text.text = conf.radio.ToString();
+        radio_text.text = conf.radio.ToString();
         count_text.text = count.ToString();
         max_text.text = conf.max.ToString();
         

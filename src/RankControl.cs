@@ -51,9 +51,9 @@ public class RankControl : MonoBehaviour
         var sb = new StringBuilder();
         sb.Append("http://ranking.example:8080/game/rank.php");
         sb.Append("?plat_id=");
-        sb.Append(1);
+        sb.Append(GameConfig.PlatID);
         sb.Append("&game_id=");
-        sb.Append(10001);
+        sb.Append(GameConfig.GameID);
         sb.Append("&user_key=");
         sb.Append(SystemInfo.deviceUniqueIdentifier);
         sb.Append("-");
@@ -127,7 +127,7 @@ public class RankControl : MonoBehaviour
             out day);
         // record1 selects a school level whose name is shown, while record2 is displayed
         // unchanged.
-        string tablename = HeadMaster.Conf.ConfManager.Instance.GetSchoolLevel(record1).name;
+        string level_name = HeadMaster.Conf.ConfManager.Instance.GetSchoolLevel(record1).name;
 
         var t = ListControl.GetChild(index, "Prefab/RankItem");
 
@@ -135,7 +135,7 @@ public class RankControl : MonoBehaviour
         // the ranking order.
         t.GetChild(0).GetComponent<Text>().text = (index + 1).ToString();
         t.GetChild(1).GetComponent<Text>().text = table["name"].ToString();
-        t.GetChild(2).GetComponent<Text>().text = tablename;
+        t.GetChild(2).GetComponent<Text>().text = level_name;
         t.GetChild(3).GetComponent<Text>().text = record2.ToString();
         t.GetChild(4).GetComponent<Text>().text = string.Format("{0}-{1}-{2}", year, month, day);
         

@@ -63,19 +63,19 @@ public class ScoreControl : MonoBehaviour
 	/// </summary>
 	void ShowUpData()
 	{
-		Transform field;
-		Transform field2 = null;
+		Transform tab;
+		Transform first_tab = null;
 		var panel = this.UpPanel.transform.GetChild(0);
 		for (var i = 0; i < panel.childCount; i++) {
-			field = panel.GetChild(i);
-			if (this.SetUpItem(i, field)) {
-				if (field2 == null) {
-					field2 = field;
+			tab = panel.GetChild(i);
+			if (this.SetUpItem(i, tab)) {
+				if (first_tab == null) {
+					first_tab = tab;
 				}
 			}
 		}
-		if (field2 != null) {
-			field2.GetComponent<Button>().onClick.Invoke();
+		if (first_tab != null) {
+			first_tab.GetComponent<Button>().onClick.Invoke();
 		}
 	}
 
@@ -83,14 +83,14 @@ public class ScoreControl : MonoBehaviour
 	{
 		var info = StageManager.Instance.SchoolInfo.StudentInfo.GetGradeInfo(grade, is_htest);
 		if (is_htest) {
-			foreach (var scoper in info.HTestData.ScoreRank) {
-				this.ShowLeftItem(index, scoper, is_htest, ref height);
+			foreach (var score in info.HTestData.ScoreRank) {
+				this.ShowLeftItem(index, score, is_htest, ref height);
 				index += 1;
 			}
 		}
 		else {
-			foreach (var scoper in info.ScoreData.ScoreRank) {
-				this.ShowLeftItem(index, scoper, is_htest, ref height);
+			foreach (var score in info.ScoreData.ScoreRank) {
+				this.ShowLeftItem(index, score, is_htest, ref height);
 				index += 1;
 			}
 		}
@@ -211,7 +211,7 @@ public class ScoreControl : MonoBehaviour
 	void ShowHTestData()
 	{
 		// The final exam is always read from grade 3.
-		int grade = 3;
+		int grade = (int)GradeType.High3;
 		var info = StageManager.Instance.SchoolInfo.StudentInfo.GetGradeInfo(grade, true);
 		this.MsgPanel.transform.GetChild(0).GetComponent<Text>().text = "参加高考人数为:" + info.TotalCount;
 		this.TitleText.text = info.HTestData.GetName();

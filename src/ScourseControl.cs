@@ -47,19 +47,19 @@ public class ScourseControl : MonoBehaviour
 
 	void ShowUpData()
 	{
-		Transform field;
-		Transform field2 = null;
+		Transform tab;
+		Transform first_tab = null;
 		var panel = this.UpPanel.transform.GetChild(0);
 		for (var i = 0; i < panel.childCount; i++) {
-			field = panel.GetChild(i);
-			if (this.SetUpItem(i, field)) {
-				if (field2 == null) {
-					field2 = field;
+			tab = panel.GetChild(i);
+			if (this.SetUpItem(i, tab)) {
+				if (first_tab == null) {
+					first_tab = tab;
 				}
 			}
 		}
 		// No grade has data, so the prompt is shown and the list is hidden.
-		if (field2 == null) {
+		if (first_tab == null) {
 			this.MsgPanel.SetActive(true);
 			this.PromptPanel.SetActive(true);
 			this.ListControl.gameObject.SetActive(false);
@@ -68,7 +68,7 @@ public class ScourseControl : MonoBehaviour
 			this.MsgPanel.SetActive(false);
 			this.PromptPanel.SetActive(false);
 			this.ListControl.gameObject.SetActive(true);
-			field2.GetComponent<Button>().onClick.Invoke();
+			first_tab.GetComponent<Button>().onClick.Invoke();
 		}
 	}
 
@@ -140,7 +140,7 @@ public class ScourseControl : MonoBehaviour
 		text2.text = count.ToString();
 		// The effect column is the lesson count times the per-lesson effect, for example 4 lessons
 		// at effect 3 show 12.
-		text3.text = (count * conf.GetEffect(1)).ToString();
+		text3.text = (count * conf.GetEffect((int)EffectType.StudentPress)).ToString();
 		form1.gameObject.SetActive(true);
 		height += form1.GetComponent<RectTransform>().sizeDelta.y;
 	}

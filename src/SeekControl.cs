@@ -40,19 +40,19 @@ public class SeekControl : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The grant is the larger of least_moey and the level's seek_money, e.g. 500 against a level
+	/// The grant is the larger of least_money and the level's seek_money, e.g. 500 against a level
 	/// value of 300 gives 500.
 	/// </summary>
-	public void Show(UnityAction break_event, UnityAction seek_event, int least_moey)
+	public void Show(UnityAction break_event, UnityAction seek_event, int least_money)
 	{
 		gameObject.SetActive(true);
 		_break_call = break_event;
 		_seek_call = seek_event;
 		ConfManager instance = ConfManager.Instance;
 		SchoolLevel schoolLevel = instance.SchoolLevels[StageManager.Instance.SchoolInfo.Level];
-		if (least_moey > schoolLevel.seek_money)
+		if (least_money > schoolLevel.seek_money)
 		{
-			_seek_money = least_moey;
+			_seek_money = least_money;
 		}
 		else
 		{

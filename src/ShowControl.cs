@@ -85,15 +85,15 @@ public class ShowControl : MonoBehaviour
 	/// </summary>
 	public void AppendPrompt(string msg, int count)
 	{
-		int num = 0;
+		int queued = 0;
 		foreach (string text in _prompt_queue)
 		{
 			if (msg == text)
 			{
-				num++;
+				queued++;
 			}
 		}
-		for (int i = num; i < count; i++)
+		for (int i = queued; i < count; i++)
 		{
 			_prompt_queue.Enqueue(msg);
 		}

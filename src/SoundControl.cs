@@ -12,9 +12,9 @@ public class SoundControl : MonoBehaviour
 		_music_index = -1;
 		_effct_flag = false;
 		_play_type = PlayType.None;
-		this.EffctAudio = base.gameObject.AddComponent<AudioSource>();
+		this.EffctAudio = gameObject.AddComponent<AudioSource>();
 		this.EffctAudio.playOnAwake = false;
-		this.MusicAudio = base.gameObject.AddComponent<AudioSource>();
+		this.MusicAudio = gameObject.AddComponent<AudioSource>();
 		this.MusicAudio.playOnAwake = false;
 		InitSoundBtn();
 	}
@@ -212,8 +212,6 @@ public class SoundControl : MonoBehaviour
 			if (this.EffctCloseBtn)
 			{
 				this.EffctCloseBtn.SetActive(false);
-				// This early return only skips the end of the method; nothing follows it.
-				return;
 			}
 		}
 		else
@@ -245,7 +243,6 @@ public class SoundControl : MonoBehaviour
 			if (this.MusicCloseBtn)
 			{
 				this.MusicCloseBtn.SetActive(false);
-				return;
 			}
 		}
 		else

@@ -55,15 +55,15 @@ public class SponsorControl : MonoBehaviour
 	{
 		gameObject.SetActive(true);
 		_call = call_event;
-		StageManager instance = StageManager.Instance;
-		ConfManager instance2 = ConfManager.Instance;
-		_state = instance.State;
+		StageManager stage = StageManager.Instance;
+		ConfManager conf = ConfManager.Instance;
+		_state = stage.State;
 		// Only Work is switched to Special; the old state is kept so Hide can put it back.
 		if (_state == StageState.Work)
 		{
-			instance.State = StageState.Special;
+			stage.State = StageState.Special;
 		}
-		if (instance.SchoolInfo.ActivityInfo.CanSponsor())
+		if (stage.SchoolInfo.ActivityInfo.CanSponsor())
 		{
 			// When the Advert purchase is present, the rewarded-video grant is paid at once
 			// without showing an ad.
@@ -72,32 +72,25 @@ public class SponsorControl : MonoBehaviour
 				OnAdsCallback(AdsType.RewardedVideo);
 				return;
 			}
-			int value = 0;
-			int value2 = 0;
-			int num;
-			string name = instance2.SchoolLevels[instance.SchoolInfo.Level].name;
-			SchoolSponsor sponsorConf = GetSponsorConf(AdsType.Interstitial, out num);
+			int insert_money = 0;
+			int reward_money = 0;
+			int level;
+			string name = conf.SchoolLevels[stage.SchoolInfo.Level].name;
+			SchoolSponsor sponsorConf = GetSponsorConf(AdsType.Interstitial, out level);
 			if (sponsorConf != null)
 			{
-				value = sponsorConf.money;
+				insert_money = sponsorConf.money;
 			}
-			sponsorConf = GetSponsorConf(AdsType.RewardedVideo, out num);
+			sponsorConf = GetSponsorConf(AdsType.RewardedVideo, out level);
 			if (sponsorConf != null)
 			{
-				value2 = sponsorConf.money;
+				reward_money = sponsorConf.money;
 			}
-			ShowPanel2(string.Format(instance2.PromptKeys["SponsorSelect"], new object[]
-			{
-				name,
-				CommonTool.ValueToCStr(value),
-				name,
-				CommonTool.ValueToCStr(value2)
-			}));
-			return;
+			ShowPanel2(string.Format(conf.PromptKeys["SponsorSelect"], name, CommonTool.ValueToCStr(insert_money), name, CommonTool.ValueToCStr(reward_money)));
 		}
 		else
 		{
-			ShowPanel1(instance2.PromptKeys["DisableSponsor"]);
+			ShowPanel1(conf.PromptKeys["DisableSponsor"]);
 		}
 	}
 
@@ -158,9 +151,9 @@ public class SponsorControl : MonoBehaviour
 	/// </summary>
 	private void OnAdsCallback(AdsType type)
 	{
-		int num;
+		int level;
 		SchoolInfo schoolInfo = StageManager.Instance.SchoolInfo;
-		SchoolSponsor sponsorConf = GetSponsorConf(type, out num);
+		SchoolSponsor sponsorConf = GetSponsorConf(type, out level);
 		if (sponsorConf == null)
 		{
 			ShowPrompt(ConfManager.Instance.PromptKeys["SponsorError2"]);
@@ -168,7 +161,7 @@ public class SponsorControl : MonoBehaviour
 		}
 		schoolInfo.ActivityInfo.SponsorFlag = true;
 		schoolInfo.IncreaseMoney(sponsorConf.money);
-		ShowPanel1(string.Format(sponsorConf.prompt, GameControl.Instance.RandomSponsor(num), CommonTool.ValueToCStr(sponsorConf.money)));
+		ShowPanel1(string.Format(sponsorConf.prompt, GameControl.Instance.RandomSponsor(level), CommonTool.ValueToCStr(sponsorConf.money)));
 	}
 
 	public Text ContentText;

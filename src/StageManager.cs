@@ -108,8 +108,8 @@ public class StageManager : MonoBehaviour {
         _time_manager.OnMonthChange += OnMonthChange;
         //学校
         _school_info.OnNameChange += OnNameChange;
-        _school_info.OnMoneyChange += OnShcoolMoneyChange;
-        _school_info.OnLevelChange += OnShcoolLevelChange;
+        _school_info.OnMoneyChange += OnSchoolMoneyChange;
+        _school_info.OnLevelChange += OnSchoolLevelChange;
         _school_info.OnPrestigeChange += OnSchoolPrestigeChange;
         _school_info.TeacherInfo.OnEmployStop += OnEmployStop;
         _school_info.PolicyInfo.OnPolicyStop += OnPolicyStop;
@@ -248,20 +248,20 @@ public class StageManager : MonoBehaviour {
         ShowControl.RefreshName(value);
     }
     //学校資金イベント
-    private void OnShcoolMoneyChange(long value){
+    private void OnSchoolMoneyChange(long value){
         ShowControl.RefreshMoney(value);
     }
     //学校レベルイベント
-    private void OnShcoolLevelChange(int value){
-        // The parameter value is the level before the change. diff holds the current level read
+    private void OnSchoolLevelChange(int value){
+        // The parameter value is the level before the change. new_level holds the current level read
         // back from SchoolInfo.
-        int diff = _school_info.Level;
+        int new_level = _school_info.Level;
         //イベント
         EventInfo evt = _event_manager.AllocEvent();
         evt._args["old_level"] = value;
-        evt._args["new_level"] = diff;
+        evt._args["new_level"] = new_level;
         // Comparing the two levels picks which level popup handler receives the event.
-        if(diff > value){
+        if(new_level > value){
             evt._name = "LevelUp";
         }else{
             evt._name = "LevelDown";

@@ -374,10 +374,10 @@ public class TdetailControl : MonoBehaviour {
             count = nowCount;
         }
 
-        int num;
+        int up_count;
         // Input that does not parse, is zero or negative, or exceeds the bound is rejected. The
         // field is reset to the bound and the panel stays open.
-        if (!int.TryParse(CountInput.text, out num) || num <= 0 || num > count) {
+        if (!int.TryParse(CountInput.text, out up_count) || up_count <= 0 || up_count > count) {
             CountInput.text = count.ToString();
             ShowPrompt("提升数量错误！");
             return;
@@ -385,12 +385,12 @@ public class TdetailControl : MonoBehaviour {
 
         float height = 0;
 
-        // Grow points for all num upgrades are deducted at once. For example, cost 60 and num 3
+        // Grow points for all up_count upgrades are deducted at once. For example, cost 60 and up_count 3
         // deduct 180.
-        ti.UpdTeachGrow(subject, -conf.cost * num);
+        ti.UpdTeachGrow(subject, -conf.cost * up_count);
 
         // 提升的数量
-        ti.UpgradeTeachers(conf.level, conf.up_next, subject, num);
+        ti.UpgradeTeachers(conf.level, conf.up_next, subject, up_count);
 
         UpgradePanel.SetActive(false);
 
