@@ -210,7 +210,7 @@ public class EnrollControl : MonoBehaviour
         Hide();
         // The last argument is the plan's share of the expected intake: 30 of 40 gives 0.75. With
         // an expected intake of 0, the float division gives Infinity or NaN instead of throwing.
-        StageManager.Instance.SchoolInfo.EnrollInfo.StartEnroll(spend_fee, charge_fee, plan_input, (float)plan_input / (float)expect);
+        StageManager.Instance.SchoolInfo.EnrollInfo.StartEnroll(spend_fee, charge_fee, plan_input, (float)plan_input / expect);
         if (null != _close_event)
         {
             _close_event.Invoke();
