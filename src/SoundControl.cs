@@ -66,13 +66,13 @@ public class SoundControl : MonoBehaviour
 
 	public void RandomMusic()
 	{
-		int num = this.MusicAssets.Length;
-		if (num == 0)
+		int count = this.MusicAssets.Length;
+		if (count == 0)
 		{
 			return;
 		}
 		// May pick the same track that just ended.
-		_music_index = UnityEngine.Random.Range(0, num);
+		_music_index = UnityEngine.Random.Range(0, count);
 		_play_type = PlayType.Random;
 		PlaySound(this.MusicAudio, this.MusicAssets[_music_index]);
 	}
